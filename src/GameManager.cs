@@ -607,7 +607,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	// check if rope tile exist in the specific cell on the board
-	public bool IsRopeExists(int _column, int _row, bool _horizontal){
+	public bool IsRopeExists(int _column, int _row, bool _horizontal = false){
 		for (int index = 0; index < ropes.Count; index++) {
 			if (ropes [index].Column == _column && ropes [index].Row == _row && ropes[index].IsHorizontal == _horizontal) {
 				return true;
@@ -3292,6 +3292,7 @@ public class GameManager : MonoBehaviour {
 		TimeUp,
 		OutOfMoves,
 		MissionFailed,
-		LevelCleared
+		LevelCleared,
+		GameOver
 	}
 }

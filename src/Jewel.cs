@@ -594,7 +594,7 @@ public class Jewel : MonoBehaviour {
 	public virtual void OnHit(Jewel target, float delay) {
 		if (IsFruit) {
 			if (IsLocked()) {
-				GameManager.current.OnHit(this, column, row, false);
+				GameManager.current.OnHit(this, column, row, false, 0);
 			}
 			return;
 		}
@@ -626,7 +626,7 @@ public class Jewel : MonoBehaviour {
 		if (!IsDestroyed) {
 			if (IsLocked() && !GameManager.current.getLevel().GetGhostAtLocation(column,row))
 			{
-				GameManager.current.OnHit(this, column, row, false);
+				GameManager.current.OnHit(this, column, row, false, 0);
 				return;
 			}
 			

@@ -233,7 +233,7 @@ public class LevelMapUIManager : MonoBehaviour
             Elreno.Adrotator.MyAdRotator.current.IsVideoLoaded())
         {
             ViewAdButton.SetActive(false);
-            Elreno.Adrotator.MyAdRotator.current.ShowVideo();
+            StartCoroutine(Elreno.Adrotator.MyAdRotator.current.ShowVideo());
         }
     }
 

@@ -1,0 +1,5 @@
+public class Cell
+{
+	public int Column;
+	public int Row;
+}

@@ -1,0 +1,5 @@
+public class Coordination
+{
+	public int column;
+	public int row;
+}

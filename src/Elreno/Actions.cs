@@ -1,0 +1,12 @@
+namespace Elreno {
+    public enum Actions {
+        Touch,
+        Tap,
+        DoubleTap,
+        Left,
+        Right,
+        Up,
+        Down,
+        Escape
+    }
+}

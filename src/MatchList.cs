@@ -1,0 +1,5 @@
+public class MatchList
+{
+	public Match[] matches;
+	public int length;
+}
