@@ -18,6 +18,10 @@ namespace Host
 		static readonly string[] Puzzles = { "Ship", "Skull", "Chest", "Dagger", "Sword", "Crate", "Fire", "Inferno", "Switch", "GemPuzzle",
 			"MysteryPuzzle", "SwitchSmall", "SkullReplace", "Ghost", "Bat", "MysteryPuzzle2", "MysteryPuzzle3" };
 
+		// A falling piece's pull. Strong enough that a landing bounce (1.1 up) turns back within the
+		// frame, so a settled piece always rests exactly on its cell.
+		static readonly Vector3 Gravity = new Vector3(0f, -80f, 0f);
+
 		static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
 
 		public static void Register()
@@ -162,7 +166,7 @@ namespace Host
 		static void JewelParts(GameObject go, Jewel jewel)
 		{
 			jewel.color = go.tag;
-			jewel.gravity = new Vector3(0f, -25f, 0f);
+			jewel.gravity = Gravity;
 			jewel.Gold = Sprite(go, "Gold", false);
 			jewel.HorizontalSilver = Sprite(go, "HorizontalSilver", false);
 			jewel.VerticalSilver = Sprite(go, "VerticalSilver", false);
@@ -174,7 +178,7 @@ namespace Host
 			Build.Add<SpriteRenderer>(go);
 			var jewel = Build.Add<Jewel>(go);
 			jewel.color = "orb";
-			jewel.gravity = new Vector3(0f, -25f, 0f);
+			jewel.gravity = Gravity;
 			jewel.OrbStar = Sprite(go, "OrbStar", true).transform;
 			jewel.OrbEffect = Fx(go, "OrbEffect", false);
 			Done(go);
@@ -189,7 +193,7 @@ namespace Host
 			Build.Add<SpriteRenderer>(go);
 			var jewel = Build.Add<Jewel>(go);
 			jewel.color = tag;
-			jewel.gravity = new Vector3(0f, -25f, 0f);
+			jewel.gravity = Gravity;
 			typeof(Jewel).GetField(flag).SetValue(jewel, true);
 			Done(go);
 			Clear(jewel, "TimeBonus", "OrbStar", "OrbEffect", "Gold", "HorizontalSilver", "VerticalSilver");
@@ -203,7 +207,7 @@ namespace Host
 			var dirt = Build.Add<Dirt>(go);
 			dirt.color = "dirt";
 			dirt.IsDirt = true;
-			dirt.gravity = new Vector3(0f, -25f, 0f);
+			dirt.gravity = Gravity;
 			dirt.DustSprites = new Sprite[16];
 			dirt.dustSpriteRenderer = Sprite(go, "Dust", true).GetComponent<SpriteRenderer>();
 			dirt.Crack = Sprite(go, "Crack", false);
@@ -220,7 +224,7 @@ namespace Host
 			var go = Root("Bomb");
 			var sprite = Build.Add<SpriteRenderer>(go);
 			var jewel = Build.Add<Jewel>(go);
-			jewel.gravity = new Vector3(0f, -25f, 0f);
+			jewel.gravity = Gravity;
 			var bomb = Build.Add<Bomb>(go);
 			bomb.spriteRenderer = sprite;
 			bomb.BombSprites = new Sprite[6];

@@ -10,11 +10,12 @@ namespace Host
 		// Prefab roots made since the last fill; Game.Start and Scene fill them.
 		internal static readonly List<GameObject> NewPrefabs = new List<GameObject>();
 
+		// A scene object (under an asset: part of that asset), at its parent's origin.
 		public static GameObject Obj(string name, Transform parent = null, bool active = true)
 		{
 			var go = new GameObject(name);
 			if (parent != null)
-				go.transform.SetParent(parent);
+				go.transform.SetParent(parent, false);
 			if (!active)
 				go.SetActive(false);
 			return go;

@@ -78,7 +78,7 @@ namespace Host
 		}
 
 		// What a button's onClick does: the public method Class.Method on the active scene object
-		// holding that component, arg converted to its one parameter; a returned IEnumerator runs
+		// holding that component (the newest, i.e. the window on top, when several do), arg converted to its one parameter; a returned IEnumerator runs
 		// as a coroutine on that component. Then a frame.
 		public static object Click(string classDotMethod, string arg = null)
 		{
@@ -92,7 +92,7 @@ namespace Host
 				throw new InvalidOperationException("no class " + className);
 			var target = Engine.SceneObjects.Where(o => o.activeInHierarchy)
 				.SelectMany(o => o.GetComponents<Component>())
-				.FirstOrDefault(x => type.IsInstanceOfType(x));
+				.LastOrDefault(x => type.IsInstanceOfType(x));
 			if (target == null)
 				throw new InvalidOperationException("no active " + className + " in scene " + SceneManager.GetActiveScene().name);
 			int args = arg == null ? 0 : 1;

@@ -45,10 +45,10 @@ namespace Host
 			if (level.TargetScore > 0)
 				sb.Append("  target " + level.TargetScore);
 			sb.AppendLine();
-			sb.Append("   ");
+			var top = new StringBuilder("   ");
 			for (int c = 0; c < level.Columns; c++)
-				sb.Append(c.ToString().PadRight(4));
-			sb.AppendLine();
+				top.Append(c.ToString().PadRight(4));
+			sb.AppendLine(top.ToString().TrimEnd());
 			for (int r = level.Rows - 1; r >= 0; r--)
 			{
 				var line = new StringBuilder(r.ToString().PadRight(3));

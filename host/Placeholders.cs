@@ -14,7 +14,7 @@ namespace Host
 
 		// Fields whose null is state the script reads (a crate without parent or child, a jewel
 		// without time bonus, a captain that fetches its own components when anim is unset).
-		public static readonly HashSet<string> LeaveNull = new HashSet<string> { "Captain.anim", "Crate.Parent", "Crate.Child", "Jewel.TimeBonus" };
+		public static readonly HashSet<string> LeaveNull = new HashSet<string> { "Captain.anim", "Crate.Parent", "Crate.Child", "Jewel.TimeBonus", "SocialManager.MyPicture" };
 
 		// root and every object under it (inactive ones too).
 		public static void Fill(GameObject root)

@@ -1,6 +1,6 @@
 // The host: plays Unity's part for the game's scripts. Reads commands from standard input, one a
 // line, and prints what they show: wait S · swipe C R left|right|up|down · tap C R ·
-// click Class.Method [arg] · key escape · show · quit.
+// click Class.Method [arg] · key escape · show · quit. Each command runs at least one frame.
 using System;
 using UnityEngine;
 
@@ -60,6 +60,7 @@ namespace Host
 					break;
 				case "show":
 					Console.WriteLine(Game.Show());
+					Engine.Step(Game.Frame);
 					break;
 				default:
 					throw new ArgumentException("unknown command " + w[0] + " (wait, swipe, tap, click, key, show, quit)");

@@ -83,6 +83,11 @@ namespace Host
 			menu.RateButton = Ui("Rate Button", m, 250, -550);
 			menu.LeftGate = Rect(Ui("Left Gate", m, -2000, 0));
 			menu.RightGate = Rect(Ui("Right Gate", m, 2000, 0));
+			Label("Text", menu.PlayButton.transform, "Play");
+			Label("Text", menu.ConnectButton.transform, "Connect");
+			Label("Text", menu.SettingsButton.transform, "Settings");
+			Label("Text", menu.LikeButton.transform, "Like");
+			Label("Text", menu.RateButton.transform, "Rate");
 			menu.EyeGlows = new[] { Ui("Eye Glow Left", m, -60, 300, false), Ui("Eye Glow Right", m, 60, 300, false) };
 
 			var settings = Ui("Settings Window", m, 0, 0, false);
@@ -100,9 +105,6 @@ namespace Host
 			menu.GiftWindow = Ui("Gift Window", m, 0, 0, false);
 			Build.Add<GiftWindow>(menu.GiftWindow);
 			menu.GiftAmount = Label("Gift Amount", menu.GiftWindow.transform);
-
-			var rate = Ui("Rate Window", m, 0, 0, false);
-			Build.Add<RateUs>(rate);
 
 			var newGame = Build.Add<MenuNewGame>(Ui("New Game", canvas));
 			newGame.NewGameObject = Ui("New Game Button", newGame.transform, 300, 500, false);
@@ -147,6 +149,7 @@ namespace Host
 			{
 				var cover = Ui("Chapter " + (i + 1), list.transform, i * 850, 0);
 				ch.CoverImages[i] = Build.Add<Image>(cover);
+				Label("Name", cover.transform, LevelFactory.GetChapterName(i));
 				ch.LockIcons[i] = Ui("Lock", cover.transform);
 				ch.IdolCounts[i] = Ui("Idol Count", cover.transform);
 				ch.IdolCountTexts[i] = Label("Text", ch.IdolCounts[i].transform);
