@@ -1,7 +1,6 @@
 // The game board's prefabs: jewels, blockers, enemies and effects that GameManager, PoolManager and
 // the board scripts instantiate, and the Resources paths they load (Background/*, Blocks/*, Puzzles/*).
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -26,6 +25,9 @@ namespace Host
 
 		public static void Register()
 		{
+			// Tested for null: a piece is chained only when Child is set, an orb only has a star.
+			Placeholders.LeaveNull.Add("Puzzle.Child");
+			Placeholders.LeaveNull.Add("Jewel.OrbStar");
 			foreach (string name in Backgrounds)
 				Resources.Register("Background/" + name, Background(name));
 
@@ -158,9 +160,7 @@ namespace Host
 			Build.Add<SpriteRenderer>(go);
 			var jewel = Build.Add<Jewel>(go);
 			JewelParts(go, jewel);
-			Done(go);
-			Clear(jewel, "TimeBonus", "OrbStar", "OrbEffect");
-			return go;
+			return Done(go);
 		}
 
 		static void JewelParts(GameObject go, Jewel jewel)
@@ -181,9 +181,7 @@ namespace Host
 			jewel.gravity = Gravity;
 			jewel.OrbStar = Sprite(go, "OrbStar", true).transform;
 			jewel.OrbEffect = Fx(go, "OrbEffect", false);
-			Done(go);
-			Clear(jewel, "TimeBonus", "Gold", "HorizontalSilver", "VerticalSilver");
-			return go;
+			return Done(go);
 		}
 
 		// Relic (fruit) and acorn: jewels that never match.
@@ -195,9 +193,7 @@ namespace Host
 			jewel.color = tag;
 			jewel.gravity = Gravity;
 			typeof(Jewel).GetField(flag).SetValue(jewel, true);
-			Done(go);
-			Clear(jewel, "TimeBonus", "OrbStar", "OrbEffect", "Gold", "HorizontalSilver", "VerticalSilver");
-			return go;
+			return Done(go);
 		}
 
 		static GameObject DirtJewel()
@@ -213,9 +209,7 @@ namespace Host
 			dirt.Crack = Sprite(go, "Crack", false);
 			dirt.DestroyEffect = Fx(go, "DestroyEffect", false);
 			Ends(dirt.DestroyEffect, 1f);
-			Done(go);
-			Clear(dirt, "TimeBonus", "OrbStar", "OrbEffect", "Gold", "HorizontalSilver", "VerticalSilver");
-			return go;
+			return Done(go);
 		}
 
 		// A jewel with a Bomb: PoolManager sets its colour (tag) when it is placed.
@@ -235,9 +229,7 @@ namespace Host
 			bomb.SingleDigit = Sprite(bomb.Counter, "Digit", true).GetComponent<SpriteRenderer>();
 			bomb.DoubleDigits = new[] { Sprite(bomb.Counter, "Tens", false).GetComponent<SpriteRenderer>(), Sprite(bomb.Counter, "Units", false).GetComponent<SpriteRenderer>() };
 			bomb.ExplosionEffectPrefab = Get("BombExplosion", () => ParticlePrefab("BombExplosion", 2f, 3));
-			Done(go);
-			Clear(jewel, "TimeBonus", "OrbStar", "OrbEffect");
-			return go;
+			return Done(go);
 		}
 
 		// ---- blocks ----
@@ -282,20 +274,10 @@ namespace Host
 			return fx;
 		}
 
-		// Fills the art left unset. Crate's Parent and Child mean "chained" and Puzzle's Child
-		// too: a fresh block has none, except the chain lock's own chain.
+		// Fills the art left unset.
 		static GameObject Done(GameObject go)
 		{
 			Placeholders.Fill(go);
-			foreach (var crate in Components<Crate>(go))
-			{
-				if (crate.gameObject.name != "ChainLock")
-					Clear(crate, "Child");
-				if (crate.gameObject == go)
-					Clear(crate, "Parent");
-			}
-			foreach (var puzzle in Components<Puzzle>(go))
-				Clear(puzzle, "Child");
 			return go;
 		}
 
@@ -406,9 +388,7 @@ namespace Host
 			var sw = Build.Add<TorchSwitch>(go);
 			sw.spriteRenderer = go.GetComponent<SpriteRenderer>();
 			sw.HitSprites = new Sprite[1];
-			Done(go);
-			Clear(sw, "TargetTorch");
-			return go;
+			return Done(go);
 		}
 
 		static GameObject Leaves(string name, int lives)
@@ -429,9 +409,7 @@ namespace Host
 			var tp = Build.Add<Teleporter>(go);
 			tp.IsDown = down;
 			tp.particles = new[] { Fx(go, "Glow", true) };
-			Done(go);
-			Clear(tp, "target");
-			return go;
+			return Done(go);
 		}
 
 		static GameObject RopePrefab()
@@ -705,41 +683,6 @@ namespace Host
 		static void Ends(GameObject go, float seconds)
 		{
 			Build.Add<EffectEnd>(go).Seconds = seconds;
-		}
-
-		static IEnumerable<T> Components<T>(GameObject root) where T : Component
-		{
-			var list = new List<T>();
-			Collect(root.transform, list);
-			return list;
-		}
-
-		static void Collect<T>(Transform t, List<T> list) where T : Component
-		{
-			var c = t.GetComponent<T>();
-			if (c != null)
-				list.Add(c);
-			for (int i = 0; i < t.childCount; i++)
-				Collect(t.GetChild(i), list);
-		}
-
-		// Sets back to null the fields the scripts test for null (a placeholder there would mean
-		// "chained", "has a time bonus", "is an orb"...), dropping the placeholder object.
-		internal static void Clear(Component c, params string[] fields)
-		{
-			foreach (string name in fields)
-			{
-				FieldInfo f = null;
-				for (var type = c.GetType(); f == null && type != null; type = type.BaseType)
-					f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				var placeholder = f.GetValue(c) as Object;
-				f.SetValue(c, null);
-				var go = placeholder as GameObject;
-				if (go == null && placeholder is Component)
-					go = ((Component)placeholder).gameObject;
-				if (go != null && go != c.gameObject && go.transform.parent == c.transform && go.name == name)
-					Object.Destroy(go);
-			}
 		}
 	}
 

@@ -121,6 +121,7 @@ namespace UnityEngine
 					c.destroyed = true;
 			}
 			objects.Clear();
+			Errors.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
 			invokes.Clear();
@@ -328,8 +329,12 @@ namespace UnityEngine
 				b.StartCoroutine(routine);
 		}
 
+		// Exceptions the game's code threw, as Unity's console would show them; tests read it.
+		public static readonly List<Exception> Errors = new List<Exception>();
+
 		internal static void Report(Exception e)
 		{
+			Errors.Add(e);
 			Console.Error.WriteLine(e);
 		}
 
