@@ -25,7 +25,7 @@ public class BonusLevelFactory
             case 2:
                 return LevelFactory.Make(2, 25, 0, 1200, 1800, new[] {
                     " 1  1  1  1  1  1  1  1  1",
-                    " 1  8  1  1  1  1  1  8  1",
+                    " 1  9  1  1  1  1  1  8  1",
                     " 1 17 17  1  1  1 17 17  1",
                     " 1 18  1  1  1  1  1 18  1",
                     " 1  1  1  1  1  1  1  1  1",
