@@ -63,6 +63,7 @@ namespace Host
 			Basics(5f, new Vector3(0, 0, -10));
 			Build.Add<MyAdRotator>(Build.Obj("MyAdRotator"));
 			Build.Add<Leaderboards>(Build.Obj("Leaderboards"));
+			Build.Add<LevelOverrideManager>(Build.Obj("LevelOverrideManager"));
 			var music = Build.Obj("MenuMusic");
 			Build.Add<AudioSource>(music);
 			Build.Add<MenuMusic>(music);
