@@ -233,8 +233,15 @@ public class LevelMapUIManager : MonoBehaviour
             Elreno.Adrotator.MyAdRotator.current.IsVideoLoaded())
         {
             ViewAdButton.SetActive(false);
-            StartCoroutine(Elreno.Adrotator.MyAdRotator.current.ShowVideo());
+            StartCoroutine(_PlayVideoAd());
         }
+    }
+
+    private IEnumerator _PlayVideoAd()
+    {
+        yield return StartCoroutine(Elreno.Adrotator.MyAdRotator.current.ShowVideo());
+        if (Elreno.Adrotator.MyAdRotator.current.VideoAdWatched)
+            OnViewAdCompleted();
     }
 
     private void CheckVideoAds()

@@ -61,10 +61,7 @@ public class SpinningWheel : MonoBehaviour
 		turningSound.volume = SoundManager.current.SoundVolume/100.0f;
 	}
 
-	/// <summary>
-	/// Unity does not call a method named OnEnabled, so this reset runs only when called elsewhere.
-	/// </summary>
-	void OnEnabled()
+	void OnEnable()
 	{
 		WheelRect.transform.rotation = Quaternion.Euler(Vector3.zero);
 	}

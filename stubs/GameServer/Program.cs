@@ -13,15 +13,32 @@ using System.Text;
 using System.Web;
 using System.Xml.Linq;
 
-static class Program
+public static class Program
 {
-	static string secret, levelSecret, overridesFile;
+	static string secret, levelSecret, overridesFile, action;
 	static readonly Dictionary<string, string> progress = new Dictionary<string, string>();
 	static readonly List<KeyValuePair<string, int>> gifts = new List<KeyValuePair<string, int>>();
+	static HttpListener listener;
+
+	// What was answered, "ACTION STATUS" a line ("levels STATUS" for the override file); lock it to read.
+	public static readonly List<string> Answered = new List<string>();
 
 	static void Main(string[] args)
 	{
+		Start(args);
+		Console.WriteLine("Game server stand-in on http://127.0.0.1:" + args[0] + "/");
+		Serve();
+	}
+
+	// Listens as Main's arguments say, with no saved progress; Serve answers until Stop (tests run
+	// the server in-process this way).
+	public static void Start(string[] args)
+	{
 		int port = int.Parse(args[0]);
+		progress.Clear();
+		gifts.Clear();
+		overridesFile = null;
+		lock (Answered) Answered.Clear();
 		secret = args[1];
 		levelSecret = secret;
 		for (int i = 2; i < args.Length; i++)
@@ -35,23 +52,36 @@ static class Program
 			else overridesFile = args[i];
 		}
 
-		var listener = new HttpListener();
+		listener = new HttpListener();
 		listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		listener.Start();
-		Console.WriteLine("Game server stand-in on http://127.0.0.1:" + port + "/");
-		while (true)
+	}
+
+	public static void Stop() { listener.Stop(); }
+
+	public static void Serve()
+	{
+		while (listener.IsListening)
 		{
-			HttpListenerContext context = listener.GetContext();
+			HttpListenerContext context;
+			try { context = listener.GetContext(); }
+			catch (HttpListenerException) { return; }
 			int status = 200;
 			string body;
+			action = null;
 			try { body = Handle(context.Request, ref status); }
 			catch (Exception e) { status = 500; body = "error-" + e.Message; }
-			Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " -> " + status + " " + body.Replace("\n", " "));
+			lock (Answered) Answered.Add(action + " " + status);
+			Console.WriteLine(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + action + " -> " + status + " " + body.Replace("\n", " "));
 			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			context.Response.StatusCode = status;
-			context.Response.ContentType = "text/plain; charset=utf-8";
-			context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			context.Response.Close();
+			try
+			{
+				context.Response.StatusCode = status;
+				context.Response.ContentType = "text/plain; charset=utf-8";
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+			catch (Exception) { } // the client or the listener went away: the answer is dropped
 		}
 	}
 
@@ -61,6 +91,7 @@ static class Program
 		NameValueCollection f = HttpUtility.ParseQueryString(text);
 		string path = request.Url.AbsolutePath;
 
+		action = path.Contains("/levels/") ? "levels" : f["action"];
 		if (path.Contains("/levels/")) return LevelOverrides(f["seed"], ref status);
 		if (!path.EndsWith("/api.php")) { status = 404; return "not found"; }
 

@@ -66,5 +66,21 @@ namespace Game.Tests
 			Engine.SceneObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
 
 		public static void NoErrors() => Assert.Empty(Engine.Errors);
+
+		// Swipes the move the game's own hint finds (Level.GetHint); false when the level is not in
+		// play or has no move.
+		public static bool HintMove(float wait = 2.5f)
+		{
+			var gm = GameManager.current;
+			if (gm == null || gm.GameMode != GameManager.GameModes.Play)
+				return false;
+			var m = gm.getLevel().GetHint();
+			if (m.length < 2)
+				return false;
+			Jewel a = m.jewels[0], b = m.jewels[1];
+			Host.Game.Swipe(a.column, a.row, b.column > a.column ? "right" : b.column < a.column ? "left" : b.row > a.row ? "up" : "down");
+			Host.Game.Wait(wait);
+			return true;
+		}
 	}
 }
