@@ -154,11 +154,20 @@ public static class JMUtil
 
     /// <summary>
     /// The round crop of the downloaded picture (h wide, w high, as the caller passes width then
-    /// height). The engine stand-in's Texture2D holds no pixels, so the crop is a blank texture of
-    /// that size.
+    /// height): pixels within r of (cx, cy) are kept, the rest made clear.
     /// </summary>
     public static Texture2D CalculateTexture(int h, int w, float r, float cx, float cy, Texture2D sourceTex)
     {
-        return new Texture2D(h, w);
+        Texture2D result = new Texture2D(h, w);
+        for (int x = 0; x < h; x++)
+        {
+            for (int y = 0; y < w; y++)
+            {
+                float dx = x - cx, dy = y - cy;
+                result.SetPixel(x, y, dx * dx + dy * dy <= r * r ? sourceTex.GetPixel(x, y) : Color.clear);
+            }
+        }
+        result.Apply();
+        return result;
     }
 }
