@@ -25,12 +25,16 @@ namespace Host
 			Engine.LoadSceneNow("MenuLevel");
 		}
 
-		// s seconds of frames at 1/60 s, at least one.
+		// s seconds of frames at 1/60 s, at least one; in real time while a web request is on its way.
 		public static void Wait(float s)
 		{
 			int frames = Math.Max(1, (int)Math.Round(s * 60f));
 			for (int i = 0; i < frames; i++)
+			{
+				if (WWW.AnyPending)
+					System.Threading.Thread.Sleep(16);
 				Engine.Step(Frame);
+			}
 		}
 
 		// A fast finger: down on the cell, a cell's move in dir the next frame, up the next, then none.

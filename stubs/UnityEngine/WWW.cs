@@ -19,6 +19,10 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
+		static int pending;
+		// True while a request is on its way: the host then lets frames take real time.
+		public static bool AnyPending { get { return pending > 0; } }
+
 		volatile bool done;
 		string _text = "", _error;
 		byte[] _bytes = new byte[0];
@@ -28,6 +32,7 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
+			System.Threading.Interlocked.Increment(ref pending);
 			Task.Run(() => Fetch(url, form));
 		}
 
@@ -51,6 +56,7 @@ namespace UnityEngine
 				_error = e.InnerException != null ? e.InnerException.Message : e.Message;
 			}
 			done = true;
+			System.Threading.Interlocked.Decrement(ref pending);
 		}
 
 		// GAME_SERVER=http://127.0.0.1:PORT replaces scheme, host and port, keeping path and query.

@@ -19,6 +19,7 @@ namespace Game.Tests
 	public class ServiceTests : IDisposable
 	{
 		Task server;
+		string overrides;
 
 		void Serve(params string[] args)
 		{
@@ -39,6 +40,8 @@ namespace Game.Tests
 				global::Program.Stop();
 				server.Wait(5000);
 			}
+			if (overrides != null)
+				File.Delete(overrides);
 		}
 
 		static bool Answered(string line)
@@ -59,11 +62,11 @@ namespace Game.Tests
 			Assert.True(done());
 		}
 
-		static string Overrides()
+		string Overrides()
 		{
-			string file = Path.Combine(Path.GetTempPath(), "overrides-" + Guid.NewGuid().ToString("N") + ".xml");
-			File.WriteAllText(file, "<levels><version>7</version><level number=\"1\" score2=\"1111\" score3=\"2222\">9</level></levels>");
-			return file;
+			overrides = Path.Combine(Path.GetTempPath(), "overrides-" + Guid.NewGuid().ToString("N") + ".xml");
+			File.WriteAllText(overrides, "<levels><version>7</version><level number=\"1\" score2=\"1111\" score3=\"2222\">9</level></levels>");
+			return overrides;
 		}
 
 		static Level PlayLevelOne()
