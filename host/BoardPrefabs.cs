@@ -71,7 +71,7 @@ namespace Host
 		public static GameObject Acorn() { return Get("Acorn", () => Special("Acorn", "acorn", "IsAcorn")); }
 		public static GameObject Dirt() { return Get("Dirt", DirtJewel); }
 
-		public static GameObject[] CratePrefabs() { return new[] { Get("Crate", () => Crate("Crate", 1)), Get("ColorCrate", ColorCrate) }; }
+		public static GameObject[] CratePrefabs() { return new[] { Get("Crate", () => Beside(Crate("Crate", 1))), Get("ColorCrate", ColorCrate) }; }
 		public static GameObject[] ChainPrefabs() { return new[] { Chain(), ChainLock(), Get("Bamboo", () => Crate("Bamboo", 1)) }; }
 		public static GameObject[] FirePrefabs() { return new[] { Get("Fire", () => Fire("Fire", false, false)), Get("Inferno", () => Fire("Inferno", true, false)), Get("Blaze", () => Fire("Blaze", false, true)) }; }
 		public static GameObject[] LeavePrefabs() { return new[] { Get("Leaves", () => Leaves("Leaves", 1)), Get("BrownLeaves", () => Leaves("BrownLeaves", 2)) }; }
@@ -309,13 +309,21 @@ namespace Host
 			var crate = Build.Add<Crate>(go);
 			CrateParts(go, crate, 1);
 			crate.ColorSensitive = true;
+			crate.AllowNeighborHit = true;
 			Build.Add<ColorCrate>(go).crateSprites = new Sprite[6];
 			return Done(go);
 		}
 
 		static GameObject Rock(string name, int lives)
 		{
-			return Crate(name, lives);
+			return Beside(Crate(name, lives));
+		}
+
+		// A block standing in its own cell, with no jewel to match on it: a match beside it hits it.
+		static GameObject Beside(GameObject go)
+		{
+			go.GetComponent<Crate>().AllowNeighborHit = true;
+			return go;
 		}
 
 		static GameObject Boulder(string name, int lives)
@@ -324,6 +332,7 @@ namespace Host
 			Build.Add<SpriteRenderer>(go);
 			var crate = Build.Add<Crate>(go);
 			CrateParts(go, crate, lives);
+			crate.AllowNeighborHit = true;
 			Build.Add<Boulder>(go);
 			return Done(go);
 		}
@@ -361,6 +370,7 @@ namespace Host
 			Build.Add<SpriteRenderer>(go);
 			var crate = Build.Add<Crate>(go);
 			CrateParts(go, crate, 1);
+			crate.AllowNeighborHit = true;
 			var fire = Build.Add<Fire>(go);
 			fire.FastSpread = fast;
 			fire.IsBlaze = blaze;

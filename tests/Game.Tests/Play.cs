@@ -41,6 +41,7 @@ namespace Game.Tests
 			Engine.Reset();
 			foreach (var s in statics)
 				s.Key.SetValue(null, Copy(s.Value));
+			UnityEngine.Random.InitState(12345);
 			prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
 			Host.Game.Start();
