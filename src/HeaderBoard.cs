@@ -97,8 +97,7 @@ public class HeaderBoard : MonoBehaviour {
     }
 
     public void AddIdol() {
-        // The denominator here is TotalLevels, while Awake uses GetTotalPossibleIdols.
-        IdolCount.text = ScoreManager.instance().GetIdols() + "/" + LevelFactory.TotalLevels;
+        IdolCount.text = ScoreManager.instance().GetIdols() + "/" + LevelFactory.GetTotalPossibleIdols();
         StartCoroutine(_addIdol());
     }
 

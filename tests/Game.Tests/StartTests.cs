@@ -1,22 +1,31 @@
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
 	public class StartTests
 	{
-		// Job 1: MenuLevel opens, the managers start, the ad rotator's news reaches the menu.
+		// Job 1: MenuLevel opens, the managers start, each start counts a session, the ad
+		// rotator's news reaches the menu (a new version opens the update window).
 		[Fact]
 		public void MenuOpensAndCountsTheSession()
 		{
-			Play.Start();
+			string path = Play.Start();
 			Assert.Equal("MenuLevel", Play.Scene);
 			Assert.NotNull(SessionManager.current);
 			Assert.NotNull(SoundManager.current);
 			Assert.NotNull(SocialManager.current);
+			Assert.Equal(1, PlayerPrefs.GetInt("totalsessions"));
+			Play.NoErrors();
+			Play.Start(path);
+			Assert.Equal(2, PlayerPrefs.GetInt("totalsessions"));
+			MenuTests.Restart(() => Elreno.Adrotator.MyAdRotator.current.NewVersionAvailable = true);
+			Assert.True(MainMenu.current.UpdateWindow.activeSelf);
+			Assert.False(MainMenu.current.PlayButton.activeSelf);
 			Play.NoErrors();
 		}
 
-		// Job 2: a new player goes straight to level 1.
+		// Job 2: a new player goes straight to level 1, a returning one to Chapters.
 		[Fact]
 		public void NewPlayerPlaysLevelOne()
 		{
@@ -24,6 +33,11 @@ namespace Game.Tests
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("GameLevel");
 			Assert.Equal(1, LevelFactory.CurrentLevel);
+			Assert.Equal(1, GameManager.current.getLevel().LevelNumber);
+			Play.NoErrors();
+			MenuTests.Returning(1, 2);
+			Play.Click("MainMenu.OnPlayClick");
+			Play.WaitFor("Chapters");
 			Play.NoErrors();
 		}
 	}
