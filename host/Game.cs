@@ -25,16 +25,21 @@ namespace Host
 			Engine.LoadSceneNow("MenuLevel");
 		}
 
-		// s seconds of frames at 1/60 s, at least one; in real time while a web request is on its way.
+		// s seconds of frames at 1/60 s, at least one.
 		public static void Wait(float s)
 		{
 			int frames = Math.Max(1, (int)Math.Round(s * 60f));
 			for (int i = 0; i < frames; i++)
-			{
-				if (WWW.AnyPending)
-					System.Threading.Thread.Sleep(16);
-				Engine.Step(Frame);
-			}
+				Step();
+		}
+
+		// One frame, once the web requests on their way have their answers (at most 20 s, the
+		// requests' time-out), so a reply always lands on the frame after its request.
+		public static void Step()
+		{
+			for (int t = 0; WWW.AnyPending && t < 2000; t++)
+				System.Threading.Thread.Sleep(10);
+			Engine.Step(Frame);
 		}
 
 		// A fast finger: down on the cell, a cell's move in dir the next frame, up the next, then none.
@@ -54,7 +59,7 @@ namespace Host
 			Touch(start + d, d, TouchPhase.Moved);
 			Touch(start + d, Vector2.zero, TouchPhase.Ended);
 			Input.SetTouches();
-			Engine.Step(Frame);
+			Step();
 		}
 
 		public static void Tap(int c, int r)
@@ -63,13 +68,13 @@ namespace Host
 			Touch(p, Vector2.zero, TouchPhase.Began);
 			Touch(p, Vector2.zero, TouchPhase.Ended);
 			Input.SetTouches();
-			Engine.Step(Frame);
+			Step();
 		}
 
 		static void Touch(Vector2 position, Vector2 delta, TouchPhase phase)
 		{
 			Input.SetTouches(new Touch { fingerId = 0, position = position, deltaPosition = delta, phase = phase });
-			Engine.Step(Frame);
+			Step();
 		}
 
 		// The cell's screen point on the board; off the board (the menus) a grid of 100 px cells
@@ -118,7 +123,7 @@ namespace Host
 			var routine = result as IEnumerator;
 			if (routine != null)
 				((MonoBehaviour)target).StartCoroutine(routine);
-			Engine.Step(Frame);
+			Step();
 			return result;
 		}
 
@@ -134,7 +139,7 @@ namespace Host
 		public static void Escape()
 		{
 			Input.PressKey(KeyCode.Escape);
-			Engine.Step(Frame);
+			Step();
 		}
 
 		// The active scene, the text of active Text and TextMesh objects, and the board when a

@@ -28,7 +28,7 @@ namespace Host
 					Console.WriteLine("error: " + e.Message);
 					if (!(e is InvalidOperationException || e is ArgumentException || e is FormatException))
 						Console.Error.WriteLine(e);
-					Engine.Step(Game.Frame);
+					Game.Step();
 				}
 			}
 			Engine.Quit();
@@ -60,7 +60,7 @@ namespace Host
 					break;
 				case "show":
 					Console.WriteLine(Game.Show());
-					Engine.Step(Game.Frame);
+					Game.Step();
 					break;
 				default:
 					throw new ArgumentException("unknown command " + w[0] + " (wait, swipe, tap, click, key, show, quit)");

@@ -20,7 +20,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
 		static int pending;
-		// True while a request is on its way: the host then lets frames take real time.
+		// True while a request is on its way: the host waits for its answer before the next frame.
 		public static bool AnyPending { get { return pending > 0; } }
 
 		volatile bool done;

@@ -241,7 +241,7 @@ namespace Game.Tests
 		{
 			string prefs = NewPlayerInLevelOne();
 			Progress(prefs, 1, 21);
-			OpenLevel(10);
+			OpenLevel(15);
 			PlayOut();
 			Assert.Equal(GameManager.GameModes.BuyOutOfMoves, GM.GameMode);
 			Assert.False(Play.Find<OutOfMovesWatchAd>().ViewadButton.enabled);
@@ -275,7 +275,7 @@ namespace Game.Tests
 			Play.Click("GameManager.OnMissionFailedRetry");
 			Play.Wait(3);
 			Assert.Equal(GameManager.GameModes.Init, GM.GameMode);
-			Assert.Equal(35, Header.GetMovesLeft());
+			Assert.Equal(LevelFactory.GetLevel(15).MaxMoves, Header.GetMovesLeft());
 
 			// Level 16's bombs count down one a move (moves at least 5 s apart).
 			Start(prefs);

@@ -12,6 +12,7 @@ namespace Game.Tests
 		static Level Open(int n)
 		{
 			Play.Start();
+			UnityEngine.Random.InitState(12345);
 			LevelFactory.CurrentLevel = n;
 			Engine.LoadSceneNow("GameLevel");
 			Play.Wait(1);

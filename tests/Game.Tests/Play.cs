@@ -38,6 +38,8 @@ namespace Game.Tests
 		// A new player (or the player whose PlayerPrefs file is given) starts the game: MenuLevel.
 		public static string Start(string prefsFile = null)
 		{
+			for (int t = 0; WWW.AnyPending && t < 2000; t++)
+				System.Threading.Thread.Sleep(10);
 			Engine.Reset();
 			foreach (var s in statics)
 				s.Key.SetValue(null, Copy(s.Value));
