@@ -51,7 +51,7 @@ namespace Host
 				foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					// What Unity's inspector holds: public fields (src/ marks no private one serialized).
-					if (!f.IsPublic || f.IsInitOnly || f.IsNotSerialized || LeaveNull.Contains(type.Name + "." + f.Name))
+					if (!f.IsPublic || f.IsInitOnly || LeaveNull.Contains(type.Name + "." + f.Name))
 						continue;
 					var ft = f.FieldType;
 					if (IsEngineType(ft))

@@ -413,7 +413,7 @@ public class Jewel : MonoBehaviour {
 			
 			bomb_jewel.row = row;
 			bomb_jewel.column = column;
-			bomb_jewel.MyTransform.position = MyTransform.position;
+			bomb_jewel.MyTransform.position = new Vector3(column, row, MyTransform.position.z);
 			bomb_jewel.MyGameObject.SetActive(true);
 			// The replacement takes the bomb's cell and is marked landed, so it does not fall in
 			// again from above.

@@ -69,8 +69,10 @@ namespace UnityEngine
 			foreach (var b in list)
 				if (b.started && Live(b))
 					Send(b, "Update");
-			RunCoroutines(1);
+			// Invoke timers come due before coroutines' waits of the same frame, as in one queue of
+			// delayed calls where the earlier-set call runs first.
 			RunInvokes();
+			RunCoroutines(1);
 			foreach (var b in list)
 				if (b.started && Live(b))
 					Send(b, "LateUpdate");
