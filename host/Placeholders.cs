@@ -24,12 +24,6 @@ namespace Host
 			FillObjects(all);
 		}
 
-		// every scene object.
-		public static void FillScene()
-		{
-			FillObjects(Engine.SceneObjects);
-		}
-
 		internal static void FillObjects(IEnumerable<GameObject> objects)
 		{
 			foreach (var go in objects.ToList())

@@ -110,14 +110,6 @@ namespace UnityEngine
 		{
 			Engine.CancelInvokes(this, methodName);
 		}
-
-		public bool IsInvoking(string methodName)
-		{
-			foreach (var i in Engine.invokes)
-				if (!i.cancelled && i.owner == (object)this && i.name == methodName)
-					return true;
-			return false;
-		}
 	}
 
 	public class YieldInstruction

@@ -39,7 +39,7 @@ namespace UnityEngine
 		public float intensity = 1f;
 	}
 
-	// Triggers and bools are kept by name; GetBool reads either. The table is kept outside the
+	// Triggers and bools are kept by name. The table is kept outside the
 	// instance fields so that a copy made by Instantiate starts with its own, empty one.
 	public class Animator : Behaviour
 	{
@@ -49,7 +49,6 @@ namespace UnityEngine
 		public void SetTrigger(string name) { parameters[name] = true; }
 		public void ResetTrigger(string name) { parameters[name] = false; }
 		public void SetBool(string name, bool value) { parameters[name] = value; }
-		public bool GetBool(string name) { bool v; return parameters.TryGetValue(name, out v) && v; }
 	}
 
 	public class Animation : Behaviour

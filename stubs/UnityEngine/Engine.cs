@@ -69,10 +69,8 @@ namespace UnityEngine
 			foreach (var b in list)
 				if (b.started && Live(b))
 					Send(b, "Update");
-			// Invoke timers come due before coroutines' waits of the same frame, as in one queue of
-			// delayed calls where the earlier-set call runs first.
-			RunInvokes();
 			RunCoroutines(1);
+			RunInvokes();
 			foreach (var b in list)
 				if (b.started && Live(b))
 					Send(b, "LateUpdate");
@@ -104,14 +102,6 @@ namespace UnityEngine
 				if (!b.destroyed && b.awoken && !b.go.isAsset && b.go.activeInHierarchy)
 					Send(b, "OnApplicationQuit");
 			PlayerPrefs.Save();
-		}
-
-		// The app going to or coming back from the background: OnApplicationPause(paused).
-		public static void ApplicationPause(bool paused)
-		{
-			foreach (var b in behaviours.ToArray())
-				if (!b.destroyed && b.awoken && !b.go.isAsset && b.go.activeInHierarchy)
-					Send(b, "OnApplicationPause", paused);
 		}
 
 		public static void Reset()

@@ -7,7 +7,6 @@ namespace UnityEngine
 
 		public static float deltaTime { get; private set; }
 		public static float time { get { return (float)t; } }
-		public static float unscaledTime { get { return (float)unscaled; } }
 		public static float realtimeSinceStartup { get { return (float)unscaled; } }
 		public static float fixedTime { get { return (float)t; } }
 		public static int frameCount { get; private set; }

@@ -1,7 +1,7 @@
 // Stand-in for the ad rotator plugin (Elreno.Adrotator: MyAdRotator, ChartboostAds) and the
 // Chartboost SDK (ChartboostSDK.Chartboost): after its Start MyAdRotator raises OnLoaded with no
-// news (no new version, no gift, no promoted game); no video or interstitial is loaded unless a
-// test calls MyAdRotator.StandInLoadVideo() / StandInLoadInterstitial(); no Chartboost view shows.
+// news (no new version, no gift, no promoted game); no video is loaded unless a test calls
+// MyAdRotator.StandInLoadVideo(); no interstitial is ever loaded; no Chartboost view shows.
 using System.Collections;
 using UnityEngine;
 
@@ -23,12 +23,10 @@ namespace Elreno.Adrotator
 		public bool VideoAdWatched = false;
 
 		bool videoLoaded;
-		bool interstitialLoaded;
 		bool adsRemoved;
 
-		// Test hooks: a video / an interstitial is ready to show (once).
+		// Test hook: a video is ready to show (once).
 		public static void StandInLoadVideo() { current.videoLoaded = true; }
-		public static void StandInLoadInterstitial() { current.interstitialLoaded = true; }
 
 		void Awake()
 		{
@@ -49,7 +47,7 @@ namespace Elreno.Adrotator
 		}
 
 		public bool IsVideoLoaded() { return videoLoaded; }
-		public bool IsInterstitialsLoaded() { return interstitialLoaded; }
+		public bool IsInterstitialsLoaded() { return false; }
 		public bool CanShowInterstitials() { return !adsRemoved; }
 
 		public void RequestVideo() { }
@@ -63,7 +61,7 @@ namespace Elreno.Adrotator
 			VideoAdWatched = true;
 		}
 
-		public void ShowInterstitials(bool force) { interstitialLoaded = false; }
+		public void ShowInterstitials(bool force) { }
 		public void OnInterstitialShown() { }
 		public void RemoveAds() { adsRemoved = true; }
 		public void ShutDown() { }

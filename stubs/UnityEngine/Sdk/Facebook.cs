@@ -48,7 +48,6 @@ namespace Facebook.Unity
 		public static void StandInSetUser(string id, string accessToken) { userId = id; token = accessToken; }
 
 		// Test hook: back to the start (not initialized, nobody logged in, no user set).
-		public static void StandInReset() { IsInitialized = false; AccessToken.CurrentAccessToken = null; userId = null; token = null; }
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
