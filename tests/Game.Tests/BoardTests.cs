@@ -12,22 +12,6 @@ namespace Game.Tests
 		static int Score => GameBoardHeader.current.GetScore();
 		static int Moves => GameBoardHeader.current.GetMovesLeft();
 
-		// Opens level n with level done already cleared (so n is the last unlocked level when
-		// done is n - 1, and its tutorial runs), then presses Play on the objectives window.
-		static void Open(int n, int done)
-		{
-			Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
-			if (done > 0)
-				ScoreManager.instance().OnLevelCompleted(done, 3, 5000);
-			LevelFactory.CurrentLevel = n;
-			SceneManager.LoadScene("GameLevel");
-			Play.Wait(2);
-			Play.Click("GameManager.OnObjectivesPlayClicked");
-			Play.Wait(3);
-		}
-
 		// A swipe; moves are read half a second on, before any cascade could end the level; then
 		// the blasts, falls and refills until the board is still. Returns the points it scored.
 		static int Move(int c, int r, string dir)
@@ -69,9 +53,7 @@ namespace Game.Tests
 		[Fact]
 		public void PlayALevel()
 		{
-			Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
+			Play.NewPlayerInLevelOne();
 			ScoreManager.instance().OnLevelCompleted(1, 3, 900);
 			SceneManager.LoadScene("GameLevel");
 			Play.Wait(2);
@@ -98,45 +80,42 @@ namespace Game.Tests
 		}
 
 		// Job 6, the specials: 4 in a row makes silver, whose match clears its row; an L makes
-		// gold, whose match blasts around it; 5 in a row makes an orb (the tutorials of levels 2,
-		// 3 and 7 lay these boards).
+		// gold, whose match blasts around it; 5 in a row makes an orb, whose swap with a jewel
+		// clears that colour (the tutorials of levels 2, 3 and 7 lay these boards).
 		[Fact]
 		public void SpecialJewelsFormAndBlast()
 		{
-			Open(2, 1);
+			Play.LoadLevel(2, 1);
 			Assert.Equal(70, Move(3, 5, "right"));
 			Assert.Equal(1, Board.GetJewel(4, 3).PowerUp);
 			Assert.True(Move(4, 3, "left") >= 9 * 10 + 20);
 
-			Open(3, 2);
+			Play.LoadLevel(3, 2);
 			Move(4, 3, "left");
 			Assert.Equal(2, Board.GetJewel(3, 3).PowerUp);
 			Assert.True(Move(3, 3, "down") >= 9 * 10 + 40);
 
-			Open(7, 6);
+			Play.LoadLevel(7, 6);
 			Move(3, 5, "right");
 			Assert.Equal("orb", Board.GetJewel(4, 3).tag);
+			int reds = Enumerable.Range(0, 81).Count(i => Board.GetJewel(i % 9, i / 9)?.color == "red");
+			Assert.True(Move(4, 3, "right") >= reds * 10);
 			Play.NoErrors();
 		}
 
 		// Job 6, the swap combos: silver+silver, gold+gold, silver+gold (level 5's tutorial),
-		// orb+jewel clears that colour (level 7's), orb+orb clears the whole board.
+		// orb+orb clears the whole board (orb+jewel: SpecialJewelsFormAndBlast).
 		[Fact]
 		public void SwapCombosBlast()
 		{
-			Open(5, 4);
+			Play.LoadLevel(5, 4);
 			Assert.True(Move(7, 7, "down") >= 17 * 10);
 			Assert.True(Move(4, 3, "up") >= 12 * 10);
 			Assert.True(Move(1, 1, "up") >= 45 * 10);
 			Assert.True(Full());
 
-			Open(7, 6);
-			Move(3, 5, "right");
-			int reds = Enumerable.Range(0, 81).Count(i => Board.GetJewel(i % 9, i / 9)?.color == "red");
-			Assert.True(Move(4, 3, "right") >= reds * 10);
-
 			// Two orbs side by side on level 1, made as the game's orb booster makes one.
-			Open(1, 1);
+			Play.LoadLevel(1, 1);
 			Board.GetJewel(4, 4).SetPowerUp(3, false, false);
 			Board.GetJewel(5, 4).SetPowerUp(3, false, false);
 			Play.Wait(1);
@@ -150,12 +129,8 @@ namespace Game.Tests
 		[Fact]
 		public void HelpTutorialHintAndReshuffle()
 		{
-			Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
-			Play.Wait(2);
-			Play.Click("GameManager.OnObjectivesPlayClicked");
-			Play.Wait(3);
+			Play.NewPlayerInLevelOne();
+			Play.PressPlay();
 			Assert.Equal(GameManager.GameModes.Hint, Game.GameMode);
 			Play.Click("HintManager.OnContinueButtonPressed");
 			Play.Wait(2);
@@ -195,7 +170,7 @@ namespace Game.Tests
 		[Fact]
 		public void MatchRules()
 		{
-			Open(1, 1);
+			Play.LoadLevel(1, 1);
 			Paint(0, 0, 1, 0, 2, 0);
 			Match m = Board.FindBestMatch(string.Empty, string.Empty);
 			Assert.Equal(new[] { 3, 0 }, new[] { m.length, m.powerUp });

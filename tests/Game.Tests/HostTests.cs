@@ -9,9 +9,7 @@ namespace Game.Tests
 		[Fact]
 		public void NewPlayerClearsLevelOneAndWalksBackToTheMenu()
 		{
-			Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
+			Play.NewPlayerInLevelOne();
 			Play.Wait(4);
 			Play.Click("GameManager.OnObjectivesPlayClicked");
 			string[][] tutorial = { new[] { "4", "4", "up" }, new[] { "6", "3", "left" } };

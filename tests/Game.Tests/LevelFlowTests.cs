@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Elreno.Adrotator;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -13,55 +14,12 @@ namespace Game.Tests
 		static ScoreManager Scores => ScoreManager.instance();
 
 		// Clears levels up to last with 3 stars through the game's own ScoreManager (it needs a
-		// running level), then restarts the game with that saved progress.
+		// running level), then restarts the game with that saved progress (seed 1 for these tests).
 		static string Progress(string prefs, int first, int last)
 		{
 			for (int n = first; n <= last; n++)
 				Scores.OnLevelCompleted(n, 3, 2000);
-			return Start(prefs);
-		}
-
-		// Play.Start with the engine's random numbers seeded, so boards and spreads repeat.
-		static string Start(string prefs = null)
-		{
-			prefs = Play.Start(prefs);
-			Random.InitState(1);
-			return prefs;
-		}
-
-		static string NewPlayerInLevelOne()
-		{
-			string prefs = Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
-			return prefs;
-		}
-
-		// Menu -> Chapters -> Level Map (paging to the level's page) -> level n, objectives closed.
-		static void OpenLevel(int n)
-		{
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("Chapters");
-			Play.Wait(1);
-			Play.Click("Chapters.OnChapterSelect", "0");
-			Play.WaitFor("Level Map");
-			Play.Wait(1);
-			for (int page = (Scores.GetLastUnlockedLevel() - 1) / 16; page > (n - 1) / 16; page--)
-			{
-				Play.Click("LevelSelection.PreviousPage");
-				Play.Wait(1);
-			}
-			Play.Click("LevelSelection.OnLevelSelect", ((n - 1) % 16 + 1).ToString());
-			Play.WaitFor("GameLevel");
-			Assert.Equal(n, GM.getLevel().LevelNumber);
-			StartPlay();
-		}
-
-		static void StartPlay()
-		{
-			Play.Wait(1);
-			Play.Click("GameManager.OnObjectivesPlayClicked");
-			Play.Wait(4);
+			return Play.Start(prefs, 1);
 		}
 
 		// Plays as a player does until the level leaves play: the tutorial's Continue and the move
@@ -78,14 +36,14 @@ namespace Game.Tests
 					if (hm.ContinueButton.activeInHierarchy)
 						Play.Click("HintManager.OnContinueButtonPressed");
 					else if (target.GetValue(hm) != null && GM.IsLanded)
-						Swipe((Jewel)target.GetValue(hm), (Jewel)dest.GetValue(hm));
+						Move((Jewel)target.GetValue(hm), (Jewel)dest.GetValue(hm));
 					Play.Wait(1);
 				}
 				else if (GM.GameMode == GameManager.GameModes.Play)
 				{
 					Match m = GM.getLevel().GetHint();
 					if (m.length > 1)
-						Swipe(m.jewels[0], m.jewels[1]);
+						Move(m.jewels[0], m.jewels[1]);
 					else
 						Play.Wait(1);
 					Play.Wait(pause);
@@ -96,17 +54,12 @@ namespace Game.Tests
 			Play.Wait(3);
 		}
 
-		static void Swipe(Jewel a, Jewel b)
+		// A swipe of a toward b, then the board left to settle.
+		static void Move(Jewel a, Jewel b)
 		{
-			Host.Game.Swipe(a.column, a.row, b.column > a.column ? "right" : b.column < a.column ? "left" : b.row > a.row ? "up" : "down");
+			Play.Swipe(a, b);
 			Play.Wait(0.5f);
-			Settle();
-		}
-
-		static void Settle()
-		{
-			for (int i = 0; i < 100 && !(GM.IsLanded && GM.AllowMove && PoolManager.current.AllJewelsLanded()); i++)
-				Play.Wait(0.1f);
+			Play.Settle();
 		}
 
 		// Plays level 1 to its clear and waits for the level-cleared window to finish counting.
@@ -134,9 +87,9 @@ namespace Game.Tests
 		[Fact]
 		public void BoostersUnlockByLevelAndAreBoughtWithCoins()
 		{
-			string prefs = NewPlayerInLevelOne();
+			string prefs = Play.NewPlayerInLevelOne(1);
 			Progress(prefs, 1, 9);
-			OpenLevel(10);
+			Play.OpenFromMap(10);
 			Assert.False(Header.BoosterLocks[0].activeSelf || Header.BoosterLocks[1].activeSelf);
 			Assert.True(Header.BoosterLocks[2].activeSelf && Header.SpellLocks.All(l => l.activeSelf));
 			Play.Click("GameBoardHeader.OpenSpellBook");
@@ -144,7 +97,7 @@ namespace Game.Tests
 			Assert.False(Header.IsSpellBookOpen);
 
 			Progress(prefs, 10, 23);
-			OpenLevel(24);
+			Play.OpenFromMap(24);
 			Assert.False(Header.BoosterLocks.Any(l => l.activeSelf) || Header.SpellLocks.Any(l => l.activeSelf));
 			Play.Click("GameBoardHeader.ActivateBooster", "Curse");
 			Assert.Equal("Curse", Header.ActiveBooster);
@@ -166,7 +119,7 @@ namespace Game.Tests
 					Play.Click("GameBoardHeader.OpenSpellBook");
 					Play.Wait(1);
 				}
-				Settle();
+				Play.Settle();
 				Play.Click("GameBoardHeader.ActivateSpell", spell);
 				Assert.Equal(spell, Header.ActiveBooster);
 				int score = Header.GetScore();
@@ -176,7 +129,7 @@ namespace Game.Tests
 				Assert.True(Header.GetScore() > score, spell);
 			}
 
-			Settle();
+			Play.Settle();
 			// No spell book left: the inventory opens; 40 coins buy a Curse, 120 for a book are too many.
 			Play.Click("GameBoardHeader.OpenSpellBook");
 			Play.Wait(2);
@@ -201,8 +154,8 @@ namespace Game.Tests
 		[Fact]
 		public void WinSavesTheResultAndOffersRetryMapAndNext()
 		{
-			NewPlayerInLevelOne();
-			StartPlay();
+			Play.NewPlayerInLevelOne(1);
+			Play.PressPlay();
 			WinLevelOne(out int moves, out int scoreAtClear);
 			Assert.True(moves > 0);
 			Assert.Equal(0, Header.GetMovesLeft());
@@ -212,12 +165,19 @@ namespace Game.Tests
 			Assert.Equal(score, Scores.GetBestScore(1));
 			Assert.Equal(Scores.GetLevelStars(1), JMUtil.DecryptInt(PlayerPrefs.GetString("level1-stars"), 0));
 			Assert.Equal(2, Scores.GetLastUnlockedLevel());
+			// The third star's idol reaches the header, counted out of every idol there is.
+			Assert.Equal(3, Scores.GetLevelStars(1));
+			Text idols = HeaderBoard.current.IdolCount;
+			string before = idols.text;
+			for (int i = 0; i < 10 && idols.text == before; i++)
+				Play.Wait(1);
+			Assert.Equal(Scores.GetIdols() + "/" + LevelFactory.GetTotalPossibleIdols(), idols.text);
 
 			Play.Click("LevelCleared.OnRetryClicked");
 			Play.Wait(3);
 			Assert.Equal(GameManager.GameModes.Init, GM.GameMode);
 			Assert.Equal(1, GM.getLevel().LevelNumber);
-			StartPlay();
+			Play.PressPlay();
 			WinLevelOne(out moves, out scoreAtClear);
 			Play.Click("LevelCleared.OnBackToMenuClicked");
 			Play.WaitFor("Level Map");
@@ -225,7 +185,7 @@ namespace Game.Tests
 			Play.Wait(1);
 			Play.Click("LevelSelection.OnLevelSelect", "1");
 			Play.WaitFor("GameLevel");
-			StartPlay();
+			Play.PressPlay();
 			WinLevelOne(out moves, out scoreAtClear);
 			Play.Click("LevelCleared.OnNextClicked");
 			Play.Wait(3);
@@ -239,9 +199,9 @@ namespace Game.Tests
 		[Fact]
 		public void LoseOffersMovesVideoRetryAndClose()
 		{
-			string prefs = NewPlayerInLevelOne();
+			string prefs = Play.NewPlayerInLevelOne(1);
 			Progress(prefs, 1, 21);
-			OpenLevel(15);
+			Play.OpenFromMap(15);
 			PlayOut();
 			Assert.Equal(GameManager.GameModes.BuyOutOfMoves, GM.GameMode);
 			Assert.False(Play.Find<OutOfMovesWatchAd>().ViewadButton.enabled);
@@ -278,8 +238,8 @@ namespace Game.Tests
 			Assert.Equal(LevelFactory.GetLevel(15).MaxMoves, Header.GetMovesLeft());
 
 			// Level 16's bombs count down one a move (moves at least 5 s apart).
-			Start(prefs);
-			OpenLevel(16);
+			Play.Start(prefs, 1);
+			Play.OpenFromMap(16);
 			PlayOut(5);
 			Play.Wait(3);
 			Assert.Equal(GameManager.GameModes.MissionFailed, GM.GameMode);
@@ -287,9 +247,11 @@ namespace Game.Tests
 			Play.Click("GameManager.OnMissionFailedClose");
 			Play.WaitFor("Level Map");
 
-			// Level 22's inferno spreads to its loss count of 30 cells.
-			Start(prefs);
-			OpenLevel(22);
+			// Level 22's inferno spreads to its loss count of 30 cells (seed 1 set once the menu
+			// runs: this board's spread needs it).
+			Play.Start(prefs);
+			Random.InitState(1);
+			Play.OpenFromMap(22);
 			PlayOut();
 			Assert.Equal(GameManager.GameModes.MissionFailed, GM.GameMode);
 			Assert.True(Header.GetMovesLeft() > 0);
@@ -304,11 +266,11 @@ namespace Game.Tests
 		[Fact]
 		public void PauseResumesTogglesSoundRestartsAndLeaves()
 		{
-			string prefs = NewPlayerInLevelOne();
+			string prefs = Play.NewPlayerInLevelOne(1);
 			Progress(prefs, 1, 9);
-			OpenLevel(10);
+			Play.OpenFromMap(10);
 			Play.HintMove(1);
-			Settle();
+			Play.Settle();
 			Host.Game.Escape();
 			Play.Wait(0.1f);
 			Assert.NotNull(Play.Find<PauseMenu>());
@@ -331,7 +293,7 @@ namespace Game.Tests
 			Assert.Equal(GameManager.GameModes.Init, GM.GameMode);
 			Assert.Equal(35, Header.GetMovesLeft());
 
-			StartPlay();
+			Play.PressPlay();
 			Play.Click("GameManager.OnPauseClicked");
 			Play.Click("PauseMenu.GoBackToMenu");
 			Play.WaitFor("Level Map");
@@ -344,9 +306,9 @@ namespace Game.Tests
 		[Fact]
 		public void LevelRulesAndBoosterCounts()
 		{
-			string prefs = NewPlayerInLevelOne();
+			string prefs = Play.NewPlayerInLevelOne(1);
 			Progress(prefs, 1, 1);
-			OpenLevel(1);
+			Play.OpenFromMap(1);
 			Assert.Equal(GameManager.GameModes.Play, GM.GameMode);
 			Level level = LevelFactory.GetLevel(1);
 			Assert.False(level.IsLevelCompleted());

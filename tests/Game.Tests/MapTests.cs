@@ -8,13 +8,10 @@ namespace Game.Tests
 {
 	public class MapTests
 	{
-		// A returning player (level 1 won) goes from the menu to Chapters.
+		// A returning player (level 1 won with one star) goes from the menu to Chapters.
 		static string OpenChapters()
 		{
-			string path = Play.Start();
-			PlayerPrefs.SetString("level1-stars", JMUtil.EncryptInt(1));
-			PlayerPrefs.Save();
-			Play.Start(path);
+			string path = Play.Returning(1, 1);
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("Chapters");
 			Play.Wait(3);
@@ -79,7 +76,8 @@ namespace Game.Tests
 			Assert.Equal(wealth, Wealth());
 		}
 
-		// Job 16: a spin earned on the timer turns the wheel only after a watched video.
+		// Job 16: a spin earned on the timer turns the wheel only after a watched video; the wheel
+		// shown again starts from rest.
 		[Fact]
 		public void MysteryWheelSpinsAfterAWatchedVideo()
 		{
@@ -102,6 +100,19 @@ namespace Game.Tests
 			Assert.Equal(1, session.FreeReadySpins);
 			Assert.Equal(1, session.LifeTimeAdViews);
 			Assert.True(Wealth() > wealth);
+
+			// Shown again after being hidden, the wheel starts from rest. (Closing only slides the
+			// panel away, so it is hidden here as Unity hides a window: SetActive(false); the
+			// game's SlideIn activates it again.)
+			var wheel = Play.Find<SpinningWheel>();
+			Assert.False(wheel.WheelRect.rotation == Quaternion.identity);
+			Play.Click("Chapters.OnBackButtonPressed");
+			Play.Wait(4);
+			wheel.gameObject.SetActive(false);
+			Play.Click("Chapters.OnMysteryWheelPressed");
+			Play.Wait(3);
+			Assert.True(wheel.gameObject.activeSelf);
+			Assert.True(wheel.WheelRect.rotation == Quaternion.identity);
 			Play.NoErrors();
 		}
 

@@ -8,32 +8,9 @@ namespace Game.Tests
 {
 	public class MenuTests
 	{
-		// A returning player: the given levels cleared with those stars (level, stars pairs),
-		// stored by the game's own progress restore, then the game started again.
-		internal static string Returning(params int[] levelStars)
-		{
-			string path = Play.Start();
-			string data = string.Empty;
-			for (int i = 0; i < levelStars.Length; i += 2)
-				data += JMUtil.EncryptInt(levelStars[i]) + "," + JMUtil.EncryptInt(levelStars[i + 1]) + "," + JMUtil.EncryptInt(1000) + "-";
-			ScoreManager.instance().RestoreProgress(data);
-			Play.Start(path);
-			return path;
-		}
-
-		// The game started again on the same PlayerPrefs with something set up before the
-		// scene's Start runs (the ad rotator's news, the platform).
-		internal static void Restart(Action before)
-		{
-			Engine.Reset();
-			Host.Game.Start();
-			before();
-			Play.Wait(1);
-		}
-
 		static string Chapters(int level = 5)
 		{
-			string path = Returning(level, 3);
+			string path = Play.Returning(level, 3);
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("Chapters");
 			Play.Wait(1);
@@ -107,9 +84,7 @@ namespace Game.Tests
 		[Fact]
 		public void BonusLevelOpensByIdolsAndKeepsItsOwnStars()
 		{
-			string path = Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
+			string path = Play.NewPlayerInLevelOne();
 			for (int level = 1; level <= 10; level++)
 				ScoreManager.instance().OnLevelCompleted(level, 3, 2000);
 			Play.Start(path);
@@ -167,7 +142,7 @@ namespace Game.Tests
 		[Fact]
 		public void LinksOpenTheirPagesAndRemember()
 		{
-			Returning(10, 3);
+			Play.Returning(10, 3);
 			Assert.True(MainMenu.current.RateButton.activeSelf);
 			Play.Click("MainMenu.OnRateClick");
 			Assert.Equal("market://details?id=YOUR_ANDROID_PACKAGE_ID", Application.LastOpenedURL);
@@ -183,7 +158,7 @@ namespace Game.Tests
 				ad.NewGameURL = "http://example.com/jm2";
 				ad.NewGameIcon = new Sprite();
 			};
-			Restart(news);
+			Play.Restart(news);
 			Assert.True(MenuNewGame.current.NewGameObject.activeSelf);
 			Play.Click("MenuNewGame.NewGameDownload");
 			Assert.Equal("http://example.com/jm2", Application.LastOpenedURL);
@@ -193,7 +168,7 @@ namespace Game.Tests
 			Assert.False(MainMenu.current.UpdateWindow.activeSelf);
 			Assert.True(MainMenu.current.PlayButton.activeSelf);
 			Assert.False(MainMenu.current.RateButton.activeSelf);
-			Restart(news);
+			Play.Restart(news);
 			Assert.False(MenuNewGame.current.NewGameObject.activeSelf);
 			Play.NoErrors();
 		}
@@ -204,13 +179,13 @@ namespace Game.Tests
 		[Fact]
 		public void LeaderboardsSignInOnIos()
 		{
-			string path = Returning(3, 3);
+			string path = Play.Returning(3, 3);
 			PlayerPrefs.SetString("GameCenterLoggedIn", "yes");
 			PlayerPrefs.Save();
 			Play.Start(path);
 			Assert.Equal("yes", PlayerPrefs.GetString("GameCenterLoggedIn"));
 			Application.platform = RuntimePlatform.IPhonePlayer;
-			Restart(() => { });
+			Play.Restart(() => { });
 			Assert.Equal("no", PlayerPrefs.GetString("GameCenterLoggedIn"));
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("Chapters");
@@ -226,9 +201,7 @@ namespace Game.Tests
 		[Fact]
 		public void ScoreManagerUnlocksAndKeepsTheBest()
 		{
-			string path = Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
+			string path = Play.NewPlayerInLevelOne();
 			var sm = ScoreManager.instance();
 			Assert.Equal(1, sm.GetLastUnlockedLevel());
 			sm.OnLevelCompleted(1, 2, 1500);

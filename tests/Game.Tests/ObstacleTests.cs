@@ -8,25 +8,13 @@ namespace Game.Tests
 {
 	public class ObstacleTests
 	{
-		// Opens level n in the GameLevel scene and presses Play on its objectives window.
+		// Opens level n in the GameLevel scene, presses Play and waits for a still board.
 		static Level Open(int n)
 		{
-			Play.Start();
-			UnityEngine.Random.InitState(12345);
-			LevelFactory.CurrentLevel = n;
-			Engine.LoadSceneNow("GameLevel");
-			Play.Wait(1);
-			Play.Click("GameManager.OnObjectivesPlayClicked");
-			Play.Wait(3);
-			Settle();
-			return GameManager.current.getLevel();
-		}
-
-		static void Settle()
-		{
-			for (int i = 0; i < 100 && !(GameManager.current.AllowMove && GameManager.current.IsLanded); i++)
-				Play.Wait(0.1f);
+			Level lv = Play.LoadLevel(n);
+			Play.Settle();
 			Play.Wait(0.5f);
+			return lv;
 		}
 
 		static string Color(Level lv, int c, int r)
@@ -52,7 +40,8 @@ namespace Game.Tests
 							if (dryRun)
 								return true;
 							Host.Game.Swipe(c, r, d == 0 ? "right" : "up");
-							Settle();
+							Play.Settle();
+							Play.Wait(0.5f);
 							return true;
 						}
 					}
@@ -202,19 +191,24 @@ namespace Game.Tests
 			Play.NoErrors();
 		}
 
-		// A bomb counts down one a move (5 s apart) and, left alone, explodes: the mission fails.
+		// A bomb turned into a power-up leaves its replacement exactly on the bomb's cell, even
+		// when the bomb stood off it (a bounce leaves it a little above), and the board plays on.
 		[Fact]
-		public void BombCountsDownToMissionFailed()
+		public void BombTurnedIntoAPowerUpLeavesItsJewelOnTheCell()
 		{
-			Open(16);
-			for (int i = 0; i < 30 && GameManager.current.GameMode == GameManager.GameModes.Play; i++)
-			{
-				SwipeMatch((x, y) => true);
-				Play.Wait(4.5f);
-			}
-			Play.Wait(3);
-			Assert.Equal("A bomb exploded!", GameManager.current.MissionFailedText.text);
-			Assert.Equal(GameManager.GameModes.MissionFailed, GameManager.current.GameMode);
+			Level lv = Open(16);
+			Jewel bomb = Engine.SceneObjects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<Jewel>()).First(j => j != null && j.IsBomb);
+			int c = bomb.column, r = bomb.row;
+			bomb.MyTransform.position = new Vector3(c, r + 0.2f, bomb.MyTransform.position.z);
+			bomb.SetPowerUp(1, true, false);
+			Jewel jewel = lv.GetJewel(c, r);
+			Assert.False(jewel.IsBomb);
+			Assert.Equal(1, jewel.PowerUp);
+			Assert.Equal(new[] { (float)c, r }, new[] { jewel.MyTransform.position.x, jewel.MyTransform.position.y });
+			Play.Settle();
+			Assert.True(Play.HintMove());
+			Play.Settle();
+			Assert.True(GameManager.current.IsLanded);
 			Play.NoErrors();
 		}
 

@@ -36,20 +36,121 @@ namespace Game.Tests
 		}
 
 		// A new player (or the player whose PlayerPrefs file is given) starts the game: MenuLevel.
-		public static string Start(string prefsFile = null)
+		// The engine's random numbers are seeded first, so boards and spreads repeat.
+		public static string Start(string prefsFile = null, int seed = 12345)
 		{
 			for (int t = 0; WWW.AnyPending && t < 2000; t++)
 				System.Threading.Thread.Sleep(10);
 			Engine.Reset();
 			foreach (var s in statics)
 				s.Key.SetValue(null, Copy(s.Value));
-			UnityEngine.Random.InitState(12345);
+			UnityEngine.Random.InitState(seed);
 			prefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", prefsFile);
 			Host.Game.Start();
 			Host.Game.Wait(1);
 			return prefsFile;
 		}
+
+		// A returning player: the given levels cleared with those stars (level, stars pairs),
+		// stored by the game's own progress restore, then the game started again.
+		public static string Returning(params int[] levelStars)
+		{
+			string path = Start();
+			string data = string.Empty;
+			for (int i = 0; i < levelStars.Length; i += 2)
+				data += JMUtil.EncryptInt(levelStars[i]) + "," + JMUtil.EncryptInt(levelStars[i + 1]) + "," + JMUtil.EncryptInt(1000) + "-";
+			ScoreManager.instance().RestoreProgress(data);
+			Start(path);
+			return path;
+		}
+
+		// The game started again on the same PlayerPrefs with something set up before the
+		// scene's Start runs (the ad rotator's news, the platform).
+		public static void Restart(Action before)
+		{
+			Engine.Reset();
+			Host.Game.Start();
+			before();
+			Wait(1);
+		}
+
+		// Play on the menu of a player with no level cleared: level 1.
+		public static Level IntoLevelOne()
+		{
+			Click("MainMenu.OnPlayClick");
+			WaitFor("GameLevel");
+			return GameManager.current.getLevel();
+		}
+
+		// A new player starts the game and goes into level 1.
+		public static string NewPlayerInLevelOne(int seed = 12345)
+		{
+			string prefs = Start(null, seed);
+			IntoLevelOne();
+			return prefs;
+		}
+
+		// Loads the GameLevel scene straight with level n (level done cleared first, through
+		// level 1, so n is the last unlocked level when done is n - 1 and its tutorial runs),
+		// then presses Play on the objectives window. The random numbers are seeded again just
+		// before the load, so the board does not depend on what ran before it.
+		public static Level LoadLevel(int n, int done = 0)
+		{
+			if (done > 0)
+			{
+				NewPlayerInLevelOne();
+				ScoreManager.instance().OnLevelCompleted(done, 3, 5000);
+			}
+			else
+				Start();
+			UnityEngine.Random.InitState(12345);
+			LevelFactory.CurrentLevel = n;
+			SceneManager.LoadScene("GameLevel");
+			PressPlay();
+			return GameManager.current.getLevel();
+		}
+
+		// Menu -> Chapters -> Level Map (paging to the level's page) -> level n, then Play on the
+		// objectives window.
+		public static void OpenFromMap(int n)
+		{
+			Click("MainMenu.OnPlayClick");
+			WaitFor("Chapters");
+			Wait(1);
+			Click("Chapters.OnChapterSelect", "0");
+			WaitFor("Level Map");
+			Wait(1);
+			for (int page = (ScoreManager.instance().GetLastUnlockedLevel() - 1) / 16; page > (n - 1) / 16; page--)
+			{
+				Click("LevelSelection.PreviousPage");
+				Wait(1);
+			}
+			Click("LevelSelection.OnLevelSelect", ((n - 1) % 16 + 1).ToString());
+			WaitFor("GameLevel");
+			Assert.Equal(n, GameManager.current.getLevel().LevelNumber);
+			PressPlay();
+		}
+
+		// Play on the level's objectives window.
+		public static void PressPlay()
+		{
+			Wait(1);
+			Click("GameManager.OnObjectivesPlayClicked");
+			Wait(4);
+		}
+
+		// Waits until the board is still and takes a move, at most 10 s.
+		public static void Settle()
+		{
+			var gm = GameManager.current;
+			for (int i = 0; i < 100 && !(gm.IsLanded && gm.AllowMove && PoolManager.current.AllJewelsLanded()); i++)
+				Wait(0.1f);
+		}
+
+		// A swipe of jewel a toward its neighbour b.
+		public static void Swipe(Jewel a, Jewel b) =>
+			Host.Game.Swipe(a.column, a.row, b.column > a.column ? "right" : b.column < a.column ? "left" : b.row > a.row ? "up" : "down");
 
 		public static string Scene => SceneManager.GetActiveScene().name;
 
@@ -80,8 +181,7 @@ namespace Game.Tests
 			var m = gm.getLevel().GetHint();
 			if (m.length < 2)
 				return false;
-			Jewel a = m.jewels[0], b = m.jewels[1];
-			Host.Game.Swipe(a.column, a.row, b.column > a.column ? "right" : b.column < a.column ? "left" : b.row > a.row ? "up" : "down");
+			Swipe(m.jewels[0], m.jewels[1]);
 			Host.Game.Wait(wait);
 			return true;
 		}

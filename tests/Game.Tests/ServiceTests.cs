@@ -69,21 +69,13 @@ namespace Game.Tests
 			return overrides;
 		}
 
-		static Level PlayLevelOne()
-		{
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
-			return GameManager.current.getLevel();
-		}
-
 		// Job 14: on the Level Map the shop's packs go through the store: the unpaid store refuses;
 		// an approved purchase adds the pack's coins and posts the verify request.
 		[Fact]
 		public void ShopSellsCoinsThroughTheStore()
 		{
 			Serve();
-			string prefs = Play.Start();
-			PlayLevelOne();
+			string prefs = Play.NewPlayerInLevelOne();
 			ScoreManager.instance().OnLevelCompleted(1, 3, 1000);
 			Play.Start(prefs);
 			Play.Click("MainMenu.OnPlayClick");
@@ -117,7 +109,7 @@ namespace Game.Tests
 			Play.Start();
 			FB.StandInSetUser("1001", "token-18");
 			Play.Click("MainMenu.OnConnectClick");
-			PlayLevelOne();
+			Play.IntoLevelOne();
 			ScoreManager.instance().OnLevelCompleted(1, 3, 1000);
 			Until(() => Answered("saveprogress 200"));
 
@@ -148,7 +140,7 @@ namespace Game.Tests
 			Serve(Overrides(), "--level-secret", "YOUR_LEVEL_CONFIG_SECRET");
 			Play.Start();
 			Until(() => LevelOverrideManager.current.IsLoaded);
-			Level level = PlayLevelOne();
+			Level level = Play.IntoLevelOne();
 			Assert.NotEqual(9, level.DefaultMoves);
 			Assert.Equal(new[] { 9, 1111, 2222 }, new[] { level.MaxMoves, level.Score2Star, level.Score3Star });
 			Assert.Equal("7", level.ConfigVersion);
@@ -167,7 +159,7 @@ namespace Game.Tests
 			Until(() => Answered("levels 200"));
 			Play.Wait(0.5f);
 			Assert.False(LevelOverrideManager.current.IsLoaded);
-			Level level = PlayLevelOne();
+			Level level = Play.IntoLevelOne();
 			Assert.Equal(level.DefaultMoves, level.MaxMoves);
 		}
 

@@ -19,7 +19,7 @@ namespace Game.Tests
 			Play.NoErrors();
 			Play.Start(path);
 			Assert.Equal(2, PlayerPrefs.GetInt("totalsessions"));
-			MenuTests.Restart(() => Elreno.Adrotator.MyAdRotator.current.NewVersionAvailable = true);
+			Play.Restart(() => Elreno.Adrotator.MyAdRotator.current.NewVersionAvailable = true);
 			Assert.True(MainMenu.current.UpdateWindow.activeSelf);
 			Assert.False(MainMenu.current.PlayButton.activeSelf);
 			Play.NoErrors();
@@ -29,13 +29,11 @@ namespace Game.Tests
 		[Fact]
 		public void NewPlayerPlaysLevelOne()
 		{
-			Play.Start();
-			Play.Click("MainMenu.OnPlayClick");
-			Play.WaitFor("GameLevel");
+			Play.NewPlayerInLevelOne();
 			Assert.Equal(1, LevelFactory.CurrentLevel);
 			Assert.Equal(1, GameManager.current.getLevel().LevelNumber);
 			Play.NoErrors();
-			MenuTests.Returning(1, 2);
+			Play.Returning(1, 2);
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("Chapters");
 			Play.NoErrors();
