@@ -44,17 +44,8 @@ public class LittlePete : MonoBehaviour {
 		if (sound >= Mumbles.Length) sound = Mumbles.Length - 1;
 
 		SoundManager.current.PlaySound (Mumbles [sound]);
-		float time = 1f;
-		switch (sound) {
-		case 0:
-			time = 2f;
-			break;
-		case 4:
-			time = 3f;
-			break;
-		}
 		StopAllCoroutines ();
-		StartCoroutine (_Play ("talk", time));
+		StartCoroutine (_Play ("talk", 1.5f));
 	}
 
 	/// <summary>

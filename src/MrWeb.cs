@@ -26,23 +26,8 @@ public class MrWeb : MonoBehaviour {
 		if (sound >= Mumbles.Length) sound = Mumbles.Length - 1;
 
 		SoundManager.current.PlaySound (Mumbles [sound]);
-		float time = 1f;
-		switch (sound) {
-		case 0:
-			time = 2.5f;
-			break;
-		case 2:
-			time = 3f;
-			break;
-		case 3:
-			time = 3f;
-			break;
-		case 4:
-			time = 2.8f;
-			break;
-		}
 		StopAllCoroutines ();
-		StartCoroutine (_Play ("talk", time));
+		StartCoroutine (_Play ("talk", 1.5f));
 	}
 
 	/// <summary>

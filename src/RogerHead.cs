@@ -18,20 +18,8 @@ public class RogerHead : MonoBehaviour {
 		if (sound >= Mumbles.Length) sound = Mumbles.Length - 1;
 
 		SoundManager.current.PlaySound (Mumbles [sound]);
-		float time = 1f;
-		switch (sound) {
-		case 0:
-			time = 1.5f;
-			break;
-		case 2:
-			time = 2.5f;
-			break;
-		case 3:
-			time = 2.2f;
-			break;
-		}
 		StopAllCoroutines ();
-		StartCoroutine (_Talk (time));
+		StartCoroutine (_Talk (1.5f));
 	}
 
 	IEnumerator _Talk(float duration)
