@@ -221,4 +221,13 @@ public class LevelCleared : MonoBehaviour {
         GameManager.current.OnLevelCompleteRetryClicked();
 	}
 
+	public void OnShareClicked() {
+		if (!_allowClick) 
+		{ 
+			return; 
+		}
+
+        SocialManager.current.LevelCompleteShare(GameManager.current.getLevel().LevelNumber);
+	}
+
 }

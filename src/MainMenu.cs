@@ -188,6 +188,7 @@ public class MainMenu : MonoBehaviour
 
         if (!SocialManager.current.IsLoggedIn())
         {
+            ConnectButton.SetActive(true);
         }
 
         SettingsButton.SetActive(true);

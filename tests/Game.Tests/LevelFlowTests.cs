@@ -22,59 +22,6 @@ namespace Game.Tests
 			return Play.Start(prefs, 1);
 		}
 
-		// Plays as a player does until the level leaves play: the tutorial's Continue and the move
-		// its hand shows, else the game's own hint.
-		static void PlayOut(float pause = 0)
-		{
-			var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-			FieldInfo target = typeof(HintManager).GetField("targetJewel", flags), dest = typeof(HintManager).GetField("destinationJewel", flags);
-			for (int i = 0; i < 80; i++)
-			{
-				if (GM.GameMode == GameManager.GameModes.Hint)
-				{
-					var hm = HintManager.current;
-					if (hm.ContinueButton.activeInHierarchy)
-						Play.Click("HintManager.OnContinueButtonPressed");
-					else if (target.GetValue(hm) != null && GM.IsLanded)
-						Move((Jewel)target.GetValue(hm), (Jewel)dest.GetValue(hm));
-					Play.Wait(1);
-				}
-				else if (GM.GameMode == GameManager.GameModes.Play)
-				{
-					Match m = GM.getLevel().GetHint();
-					if (m.length > 1)
-						Move(m.jewels[0], m.jewels[1]);
-					else
-						Play.Wait(1);
-					Play.Wait(pause);
-				}
-				else
-					break;
-			}
-			Play.Wait(3);
-		}
-
-		// A swipe of a toward b, then the board left to settle.
-		static void Move(Jewel a, Jewel b)
-		{
-			Play.Swipe(a, b);
-			Play.Wait(0.5f);
-			Play.Settle();
-		}
-
-		// Plays level 1 to its clear and waits for the level-cleared window to finish counting.
-		static void WinLevelOne(out int movesAtClear, out int scoreAtClear)
-		{
-			PlayOut();
-			Assert.Equal(GameManager.GameModes.LevelCleared, GM.GameMode);
-			movesAtClear = GM.getLevel().MovesLeft;
-			scoreAtClear = GM.getLevel().PreScores;
-			for (int i = 0; i < 30 && Play.Find<LevelCleared>() == null; i++)
-				Play.Wait(1);
-			Play.Wait(4);
-			Assert.NotNull(Play.Find<LevelCleared>());
-		}
-
 		static void Tap()
 		{
 			Jewel j = GM.getLevel().GetRandomNonePowerUpJewel();
@@ -156,7 +103,7 @@ namespace Game.Tests
 		{
 			Play.NewPlayerInLevelOne(1);
 			Play.PressPlay();
-			WinLevelOne(out int moves, out int scoreAtClear);
+			Play.WinLevelOne(out int moves, out int scoreAtClear);
 			Assert.True(moves > 0);
 			Assert.Equal(0, Header.GetMovesLeft());
 			int score = Header.GetScore();
@@ -178,7 +125,7 @@ namespace Game.Tests
 			Assert.Equal(GameManager.GameModes.Init, GM.GameMode);
 			Assert.Equal(1, GM.getLevel().LevelNumber);
 			Play.PressPlay();
-			WinLevelOne(out moves, out scoreAtClear);
+			Play.WinLevelOne(out moves, out scoreAtClear);
 			Play.Click("LevelCleared.OnBackToMenuClicked");
 			Play.WaitFor("Level Map");
 
@@ -186,7 +133,7 @@ namespace Game.Tests
 			Play.Click("LevelSelection.OnLevelSelect", "1");
 			Play.WaitFor("GameLevel");
 			Play.PressPlay();
-			WinLevelOne(out moves, out scoreAtClear);
+			Play.WinLevelOne(out moves, out scoreAtClear);
 			Play.Click("LevelCleared.OnNextClicked");
 			Play.Wait(3);
 			Assert.Equal(2, GM.getLevel().LevelNumber);
@@ -202,7 +149,7 @@ namespace Game.Tests
 			string prefs = Play.NewPlayerInLevelOne(1);
 			Progress(prefs, 1, 21);
 			Play.OpenFromMap(15);
-			PlayOut();
+			Play.PlayOut();
 			Assert.Equal(GameManager.GameModes.BuyOutOfMoves, GM.GameMode);
 			Assert.False(Play.Find<OutOfMovesWatchAd>().ViewadButton.enabled);
 			Play.Click("GameManager.OnOutOfMovesBuy");
@@ -211,7 +158,7 @@ namespace Game.Tests
 			Assert.Equal(5, Header.GetMovesLeft());
 			Assert.Equal(GameManager.GameModes.Play, GM.GameMode);
 
-			PlayOut();
+			Play.PlayOut();
 			MyAdRotator.StandInLoadVideo();
 			Play.Wait(1.5f);
 			Assert.True(Play.Find<OutOfMovesWatchAd>().ViewadButton.enabled);
@@ -221,7 +168,7 @@ namespace Game.Tests
 			Assert.Equal(5, Header.GetMovesLeft());
 			Assert.Equal(GameManager.GameModes.Play, GM.GameMode);
 
-			PlayOut();
+			Play.PlayOut();
 			Play.Click("GameManager.OnOutOfMovesBuy");
 			Play.Wait(3);
 			Assert.NotNull(Play.Find<Shop>());
@@ -240,7 +187,7 @@ namespace Game.Tests
 			// Level 16's bombs count down one a move (moves at least 5 s apart).
 			Play.Start(prefs, 1);
 			Play.OpenFromMap(16);
-			PlayOut(5);
+			Play.PlayOut(5);
 			Play.Wait(3);
 			Assert.Equal(GameManager.GameModes.MissionFailed, GM.GameMode);
 			Assert.Equal("A bomb exploded!", GM.MissionFailedText.text);
@@ -252,7 +199,7 @@ namespace Game.Tests
 			Play.Start(prefs);
 			Random.InitState(1);
 			Play.OpenFromMap(22);
-			PlayOut();
+			Play.PlayOut();
 			Assert.Equal(GameManager.GameModes.MissionFailed, GM.GameMode);
 			Assert.True(Header.GetMovesLeft() > 0);
 			Play.Click("GameManager.OnMissionFailedRetry");

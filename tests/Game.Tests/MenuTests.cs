@@ -128,6 +128,7 @@ namespace Game.Tests
 			Play.Click("SettingsWindow.Close");
 			Assert.False(window.gameObject.activeSelf);
 			Assert.True(MainMenu.current.PlayButton.activeSelf);
+			Assert.True(MainMenu.current.ConnectButton.activeSelf);
 			Play.Start(path);
 			Assert.Equal(40, SoundManager.current.SoundVolume);
 			Assert.Equal(0, SoundManager.current.MusicVolume);

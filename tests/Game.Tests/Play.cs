@@ -148,6 +148,59 @@ namespace Game.Tests
 				Wait(0.1f);
 		}
 
+		// Plays as a player does until the level leaves play: the tutorial's Continue and the move
+		// its hand shows, else the game's own hint.
+		public static void PlayOut(float pause = 0)
+		{
+			var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+			FieldInfo target = typeof(HintManager).GetField("targetJewel", flags), dest = typeof(HintManager).GetField("destinationJewel", flags);
+			for (int i = 0; i < 80; i++)
+			{
+				if (GameManager.current.GameMode == GameManager.GameModes.Hint)
+				{
+					var hm = HintManager.current;
+					if (hm.ContinueButton.activeInHierarchy)
+						Click("HintManager.OnContinueButtonPressed");
+					else if (target.GetValue(hm) != null && GameManager.current.IsLanded)
+						Move((Jewel)target.GetValue(hm), (Jewel)dest.GetValue(hm));
+					Wait(1);
+				}
+				else if (GameManager.current.GameMode == GameManager.GameModes.Play)
+				{
+					Match m = GameManager.current.getLevel().GetHint();
+					if (m.length > 1)
+						Move(m.jewels[0], m.jewels[1]);
+					else
+						Wait(1);
+					Wait(pause);
+				}
+				else
+					break;
+			}
+			Wait(3);
+		}
+
+		// A swipe of a toward b, then the board left to settle.
+		public static void Move(Jewel a, Jewel b)
+		{
+			Swipe(a, b);
+			Wait(0.5f);
+			Settle();
+		}
+
+		// Plays level 1 to its clear and waits for the level-cleared window to finish counting.
+		public static void WinLevelOne(out int movesAtClear, out int scoreAtClear)
+		{
+			PlayOut();
+			Assert.Equal(GameManager.GameModes.LevelCleared, GameManager.current.GameMode);
+			movesAtClear = GameManager.current.getLevel().MovesLeft;
+			scoreAtClear = GameManager.current.getLevel().PreScores;
+			for (int i = 0; i < 30 && Find<LevelCleared>() == null; i++)
+				Wait(1);
+			Wait(4);
+			Assert.NotNull(Find<LevelCleared>());
+		}
+
 		// A swipe of jewel a toward its neighbour b.
 		public static void Swipe(Jewel a, Jewel b) =>
 			Host.Game.Swipe(a.column, a.row, b.column > a.column ? "right" : b.column < a.column ? "left" : b.row > a.row ? "up" : "down");

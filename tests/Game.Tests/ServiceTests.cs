@@ -100,8 +100,8 @@ namespace Game.Tests
 		}
 
 		// Job 18: Facebook connect posts the totals with the token and gets back the server's time
-		// and the progress saved from another device; disconnect posts the log-out; the
-		// level-complete share logs in again.
+		// and the progress saved from another device; disconnect posts the log-out; the share
+		// from the level-cleared window logs in again.
 		[Fact]
 		public void FacebookConnectsWithTheServer()
 		{
@@ -127,7 +127,10 @@ namespace Game.Tests
 			Until(() => Answered("logout 200"));
 			Assert.False(SocialManager.current.IsLoggedIn());
 
-			Play.Click("SocialManager.LevelCompleteShare", "1");
+			Play.Click("SettingsWindow.Close");
+			Play.OpenFromMap(1);
+			Play.WinLevelOne(out int moves, out int score);
+			Play.Click("LevelCleared.OnShareClicked");
 			Assert.True(SocialManager.current.IsLoggedIn());
 			Play.NoErrors();
 		}
