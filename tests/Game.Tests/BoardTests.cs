@@ -165,8 +165,8 @@ namespace Game.Tests
 			Play.NoErrors();
 		}
 
-		// The match rules: a run of 3 is plain; runs crossing (T, or a 4 crossed) make gold on
-		// the shared jewel, not silver; 5 or more make an orb on the run's third jewel.
+		// The match rules: a run of 3 is plain; a 4 crossed makes gold on the shared jewel, not
+		// silver (an L: SpecialJewelsFormAndBlast); 5 or more make an orb on the run's third jewel.
 		[Fact]
 		public void MatchRules()
 		{
@@ -174,11 +174,6 @@ namespace Game.Tests
 			Paint(0, 0, 1, 0, 2, 0);
 			Match m = Board.FindBestMatch(string.Empty, string.Empty);
 			Assert.Equal(new[] { 3, 0 }, new[] { m.length, m.powerUp });
-
-			Paint(3, 4, 4, 4, 5, 4, 4, 5, 4, 6);
-			m = Board.FindBestMatch(string.Empty, string.Empty);
-			Assert.Equal(new[] { 5, 2 }, new[] { m.length, m.powerUp });
-			Assert.Equal(Board.GetJewel(4, 4).id, m.powerUpId);
 
 			Paint(0, 8, 1, 8, 2, 8, 3, 8, 1, 7, 1, 6);
 			m = Board.FindBestMatch(string.Empty, string.Empty);

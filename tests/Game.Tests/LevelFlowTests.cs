@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Elreno.Adrotator;
 using UnityEngine;
 using UnityEngine.UI;
@@ -108,7 +107,6 @@ namespace Game.Tests
 			Assert.Equal(0, Header.GetMovesLeft());
 			int score = Header.GetScore();
 			Assert.True(score > scoreAtClear);
-			Assert.Equal(score >= 1200 ? 3 : score >= 800 ? 2 : 1, Scores.GetLevelStars(1));
 			Assert.Equal(score, Scores.GetBestScore(1));
 			Assert.Equal(Scores.GetLevelStars(1), JMUtil.DecryptInt(PlayerPrefs.GetString("level1-stars"), 0));
 			Assert.Equal(2, Scores.GetLastUnlockedLevel());

@@ -130,7 +130,6 @@ namespace Game.Tests
 			Play.Wait(4);
 			Assert.False(Shop.IsShopActive);
 			Assert.True(ui.UICanvas.activeSelf);
-			Play.Click("LevelMapUIManager.OnAddFriendsClick"); // nobody logged in: nothing sent
 
 			MyAdRotator.StandInLoadVideo();
 			Play.Wait(2);

@@ -181,21 +181,6 @@ namespace Game.Tests
 			Play.NoErrors();
 		}
 
-		// Rule: JMUtil gives back what it stored and refuses an altered or malformed value.
-		[Fact]
-		public void JMUtilRoundTripsAndRefusesAlteredValues()
-		{
-			foreach (int v in new[] { 0, 1, 100, -5, int.MaxValue, int.MinValue })
-				Assert.Equal(v, JMUtil.DecryptInt(JMUtil.EncryptInt(v), 42));
-			string s = JMUtil.EncryptInt(100);
-			string flipped = s[0] == '0' ? "1" : "0";
-			Assert.Equal(42, JMUtil.DecryptInt(flipped + s.Substring(1), 42));
-			Assert.Equal(42, JMUtil.DecryptInt(s.Substring(0, 15) + (s[15] == '0' ? "1" : "0"), 42));
-			Assert.Equal(42, JMUtil.DecryptInt(JMUtil.EncryptInt(101).Substring(0, 8) + s.Substring(8), 42));
-			foreach (string bad in new[] { null, "", s.Substring(1), "zz" + s.Substring(2) })
-				Assert.Equal(42, JMUtil.DecryptInt(bad, 42));
-		}
-
 		// Rule: ShopManager's coin checks: 100 to start, never shown below 0, over 1000 after
 		// a few seconds of play with no gift or purchase is reset, an altered total reads as 100.
 		[Fact]

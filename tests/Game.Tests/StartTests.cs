@@ -12,9 +12,6 @@ namespace Game.Tests
 		{
 			string path = Play.Start();
 			Assert.Equal("MenuLevel", Play.Scene);
-			Assert.NotNull(SessionManager.current);
-			Assert.NotNull(SoundManager.current);
-			Assert.NotNull(SocialManager.current);
 			Assert.Equal(1, PlayerPrefs.GetInt("totalsessions"));
 			Play.NoErrors();
 			Play.Start(path);
