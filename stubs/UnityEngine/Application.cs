@@ -15,7 +15,7 @@ namespace UnityEngine
 		}
 
 		public static int targetFrameRate = -1;
-		public static string bundleIdentifier = "com.elreno.junglemash";
+		public static string bundleIdentifier = "com.example.game";
 		public static string LastOpenedURL;
 
 		public static void OpenURL(string url)

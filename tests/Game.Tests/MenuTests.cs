@@ -153,15 +153,15 @@ namespace Game.Tests
 			{
 				var ad = MyAdRotator.current;
 				ad.NewVersionAvailable = true;
-				ad.NewGameCode = "jm2";
-				ad.NewGameTitle = "Jungle Mash 2";
-				ad.NewGameURL = "http://example.com/jm2";
+				ad.NewGameCode = "game2";
+				ad.NewGameTitle = "Another Game";
+				ad.NewGameURL = "http://example.com/game2";
 				ad.NewGameIcon = new Sprite();
 			};
 			Play.Restart(news);
 			Assert.True(MenuNewGame.current.NewGameObject.activeSelf);
 			Play.Click("MenuNewGame.NewGameDownload");
-			Assert.Equal("http://example.com/jm2", Application.LastOpenedURL);
+			Assert.Equal("http://example.com/game2", Application.LastOpenedURL);
 			Assert.False(MenuNewGame.current.NewGameObject.activeSelf);
 			Play.Click("UpdateManager.OnUpdateClicked");
 			Assert.Equal(URLManager.GetUpdateURL(), Application.LastOpenedURL);
