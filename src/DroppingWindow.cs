@@ -9,12 +9,12 @@ public class DroppingWindow : MonoBehaviour {
 	/// How far above the top of the view the window goes before it is destroyed; read by
 	/// CalculateHideMargin, so set it first.
 	/// </summary>
-	public float HideYPositionMargin = 10f;
-	public Vector3 gravity = new Vector3(0f, -15f, 0f);
+	public float HideYPositionMargin;
+	public Vector3 gravity;
 	public bool isMovingUp;
 
 	private bool isDropping;
-	private float hideYPosition = 15f;
+	private float hideYPosition;
 	private Vector3 velocity;
 
 	void Start()

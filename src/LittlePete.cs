@@ -8,12 +8,6 @@ public class LittlePete : MonoBehaviour {
 	public AudioClip LaughSound;
 	public AudioClip[] Mumbles;
 
-	void Awake ()
-	{
-		if (anim == null)
-			anim = GetComponent<Animator> ();
-	}
-
 	public void Surprise()
 	{
 		StopAllCoroutines ();

@@ -7,12 +7,6 @@ public class MrWeb : MonoBehaviour {
 	public AudioClip SurpriseSound;
 	public AudioClip[] Mumbles;
 
-	void Awake ()
-	{
-		if (anim == null)
-			anim = GetComponent<Animator> ();
-	}
-
 	public void Surprise()
 	{
 		StopAllCoroutines ();

@@ -28,13 +28,8 @@ public class Offers : MonoBehaviour
 		return ShopManager.current.GetCoinsByItemCode(ShopManager.current.coinPrefix + offerCode);
 	}
 
-	/// <summary>
-	/// Kept beside SessionManager's "lastoffer-time", in server time.
-	/// </summary>
 	public static void SetOfferBuyTime(string offerCode)
 	{
-		PlayerPrefs.SetString("offer-" + offerCode + "-time", JMUtil.EncryptInt(SessionManager.current.GetCurrentServerTime()));
-		PlayerPrefs.Save();
 		SessionManager.current.OnBuyOffer(offerCode);
 	}
 }

@@ -6,12 +6,6 @@ public class RogerHead : MonoBehaviour {
 
 	public AudioClip[] Mumbles;
 
-	void Awake ()
-	{
-		if (anim == null)
-			anim = GetComponent<Animator> ();
-	}
-
 	public void Mumble(int sound)
 	{
 		// An index past the end is clamped to the last clip, as the captain does.
