@@ -80,12 +80,6 @@ namespace UnityEngine
 			Engine.StopCoroutines(this, methodName);
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			Engine.StopCoroutines(this, null);
@@ -142,10 +136,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
 	{
 	}
 }

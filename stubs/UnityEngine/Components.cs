@@ -26,12 +26,9 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public Vector3[] positions = new Vector3[0];
-		public float startWidth, endWidth;
-		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
-		// A fresh array each time: a copy made by Instantiate shares the original's.
-		public void SetPosition(int index, Vector3 position) { positions = (Vector3[])positions.Clone(); positions[index] = position; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public class Light : Behaviour
@@ -53,16 +50,10 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public bool isPlaying { get; private set; }
-		public bool Play() { isPlaying = true; return true; }
+		public bool Play() { return true; }
 	}
 
-	public class ParticleSystem : Component
-	{
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-	}
+	public class ParticleSystem : Component { }
 
 	// Plays until stopped: clips have no length here.
 	public class AudioSource : Behaviour

@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal static readonly List<Object> toDestroy = new List<Object>();
 		internal static List<MonoBehaviour> pendingAwake; // set while a scene builder runs
 		static string pendingScene;
-		static AsyncOperation pendingOp;
 
 		public static void RegisterScene(string name, Action build)
 		{
@@ -75,7 +74,6 @@ namespace UnityEngine
 				if (b.started && Live(b))
 					Send(b, "LateUpdate");
 			Input.EndFrame();
-			RunCoroutines(2);
 			while (toDestroy.Count > 0)
 			{
 				var doomed = toDestroy.ToArray();
@@ -87,11 +85,8 @@ namespace UnityEngine
 			if (pendingScene != null)
 			{
 				var name = pendingScene;
-				var op = pendingOp;
 				pendingScene = null;
-				pendingOp = null;
 				LoadSceneNow(name);
-				op.isDone = true;
 			}
 		}
 
@@ -121,7 +116,6 @@ namespace UnityEngine
 			scenes.Clear();
 			pendingAwake = null;
 			pendingScene = null;
-			pendingOp = null;
 			Resources.Clear();
 			SceneManager.Clear();
 			Time.Reset();
@@ -129,11 +123,9 @@ namespace UnityEngine
 			Input.ResetForTests();
 		}
 
-		internal static AsyncOperation RequestLoad(string name)
+		internal static void RequestLoad(string name)
 		{
 			pendingScene = name;
-			pendingOp = new AsyncOperation();
-			return pendingOp;
 		}
 
 		static bool Live(MonoBehaviour b)
@@ -330,7 +322,7 @@ namespace UnityEngine
 			Console.Error.WriteLine(e);
 		}
 
-		// --- coroutines (phase 0: after FixedUpdate, 1: after Update, 2: end of frame) ---
+		// --- coroutines (phase 0: after FixedUpdate, 1: after Update) ---
 
 		static void RunCoroutines(int phase)
 		{
@@ -349,8 +341,6 @@ namespace UnityEngine
 			var w = c.wait;
 			if (w is WaitForFixedUpdate)
 				return phase == 0 && Time.frameCount > c.frame;
-			if (w is WaitForEndOfFrame)
-				return phase == 2;
 			if (phase != 1)
 				return false;
 			if (w is WaitForSeconds)

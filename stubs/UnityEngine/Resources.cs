@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		public static AsyncOperation UnloadUnusedAssets()
 		{
-			return new AsyncOperation { isDone = true };
+			return new AsyncOperation();
 		}
 
 		internal static void Clear()

@@ -3,10 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; }
-	}
+	public class AsyncOperation : YieldInstruction { }
 }
 
 namespace UnityEngine.SceneManagement
@@ -42,7 +39,8 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation LoadSceneAsync(string sceneName)
 		{
-			return Engine.RequestLoad(sceneName);
+			Engine.RequestLoad(sceneName);
+			return new AsyncOperation();
 		}
 
 		internal static void Raise(Scene old)

@@ -151,12 +151,7 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation)
 		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position = position + (relativeTo == Space.Self ? rotation * translation : translation);
+			position = position + rotation * translation;
 		}
 
 		public void Rotate(Vector3 eulers)

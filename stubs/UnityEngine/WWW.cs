@@ -25,7 +25,6 @@ namespace UnityEngine
 
 		volatile bool done;
 		string _text = "", _error;
-		byte[] _bytes = new byte[0];
 		Texture2D _texture;
 
 		public WWW(string url) : this(url, null) { }
@@ -45,10 +44,7 @@ namespace UnityEngine
 					: await client.PostAsync(Redirect(url), new FormUrlEncodedContent(form.fields));
 				byte[] body = await response.Content.ReadAsByteArrayAsync();
 				if (response.IsSuccessStatusCode)
-				{
-					_bytes = body;
 					_text = System.Text.Encoding.UTF8.GetString(body);
-				}
 				else _error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
 			catch (Exception e)
@@ -70,7 +66,6 @@ namespace UnityEngine
 		public bool isDone { get { return done; } }
 		public string error { get { return done ? _error : null; } }
 		public string text { get { return done ? _text : ""; } }
-		public byte[] bytes { get { return done ? _bytes : new byte[0]; } }
 
 		// A blank texture once the download succeeded.
 		public Texture2D texture

@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): Init completes and calls back; log-in answers
 // cancelled unless a test set a user with FB.StandInSetUser(id, token); API, AppRequest and
-// FeedShare answer an error while nobody is logged in. Nothing leaves the machine.
+// FeedShare answer an error while nobody is logged in. The stand-in sends nothing; a logged-in user's
+// picture is fetched by the scripts from their own address unless GAME_SERVER is set.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +17,6 @@ namespace Facebook.Unity
 	{
 		string Error { get; }
 		string RawResult { get; }
-		bool Cancelled { get; }
 	}
 	public interface IGraphResult : IResult { }
 	public interface ILoginResult : IResult { }
@@ -27,7 +27,6 @@ namespace Facebook.Unity
 	{
 		public string Error { get; set; }
 		public string RawResult { get; set; } = "";
-		public bool Cancelled { get; set; }
 	}
 
 	public class AccessToken
@@ -47,8 +46,6 @@ namespace Facebook.Unity
 		// Test hook: the user the next log-in gets (null: log-in is cancelled again).
 		public static void StandInSetUser(string id, string accessToken) { userId = id; token = accessToken; }
 
-		// Test hook: back to the start (not initialized, nobody logged in, no user set).
-
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null)
 		{
 			IsInitialized = true;
@@ -64,10 +61,7 @@ namespace Facebook.Unity
 				result.RawResult = "{\"user_id\":\"" + userId + "\",\"access_token\":\"" + token + "\"}";
 			}
 			else
-			{
-				result.Cancelled = true;
 				result.RawResult = "{\"cancelled\":true}";
-			}
 			if (callback != null) callback(result);
 		}
 
