@@ -29,7 +29,7 @@ namespace Host
 			Placeholders.LeaveNull.Add("Puzzle.Child");
 			Placeholders.LeaveNull.Add("Jewel.OrbStar");
 			foreach (string name in Backgrounds)
-				Resources.Register("Background/" + name, Background(name));
+				Resources.Register("Background/" + name, Plain(name));
 
 			Resources.Register("Blocks/SoftRock", Rock("SoftRock", 2));
 			Resources.Register("Blocks/HardRock", Rock("HardRock", 3));
@@ -597,13 +597,6 @@ namespace Host
 
 		// ---- plain pieces ----
 
-		static GameObject Background(string name)
-		{
-			var go = Root(name);
-			Build.Add<SpriteRenderer>(go);
-			return Done(go);
-		}
-
 		static GameObject Plain(string name)
 		{
 			var go = Root(name);
@@ -653,7 +646,7 @@ namespace Host
 			return go;
 		}
 
-		static GameObject Sprite(GameObject parent, string name, bool active)
+		public static GameObject Sprite(GameObject parent, string name, bool active)
 		{
 			var go = Build.Child(parent, name, active);
 			Build.Add<SpriteRenderer>(go);
@@ -668,7 +661,7 @@ namespace Host
 		}
 
 		// A child particle system, with children particle systems of its own.
-		static GameObject Fx(GameObject parent, string name, bool active, int children = 0)
+		public static GameObject Fx(GameObject parent, string name, bool active, int children = 0)
 		{
 			var go = Build.Child(parent, name, active);
 			Particles(go);

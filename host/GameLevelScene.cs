@@ -2,7 +2,6 @@
 // board scripts find and reference them; plus the board's screen points and text for `show`.
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -134,14 +133,7 @@ namespace Host
 
 		static void BuildScene()
 		{
-			var camObj = Build.Obj("Main Camera");
-			camObj.tag = "MainCamera";
-			var cam = Build.Add<Camera>(camObj);
-			cam.orthographicSize = 8.36f;
-			camObj.transform.position = new Vector3(4f, 4.55f, -9f);
-
-			Build.Add<EventSystem>(Build.Obj("EventSystem"));
-			Build.Add<Elreno.ControlKit>(Build.Obj("ControlKit"));
+			var cam = Scenes.Basics(8.36f, new Vector3(4f, 4.55f, -9f));
 
 			// The pools first: their jewels are made and hidden in PoolManager.Awake, before
 			// GameManager.current is set (a hidden jewel reports to GameManager when there is one).
@@ -175,52 +167,52 @@ namespace Host
 			var hand = Build.Obj("HintHand");
 			Build.Add<Animator>(hand);
 			var hintHand = Build.Add<HintHand>(hand);
-			hintHand.HandSprite = Sprite(hand, "Hand");
+			hintHand.HandSprite = BoardPrefabs.Sprite(hand, "Hand", true);
 
 			var feedback = Build.Add<MessageFeedback>(Build.Obj("MessageFeedback"));
 			feedback.Messages = new GameObject[6];
 			for (int i = 0; i < 6; i++)
-				feedback.Messages[i] = Sprite(feedback.gameObject, "Message " + (i + 1), false);
+				feedback.Messages[i] = BoardPrefabs.Sprite(feedback.gameObject, "Message " + (i + 1), false);
 
 			// Header pieces drawn in the world: moves, timer and relic counter.
 			var headerMoves = Build.Add<HeaderMoves>(Build.Obj("HeaderMoves"));
-			headerMoves.digits = new[] { Sprite(headerMoves.gameObject, "Digit 1").GetComponent<SpriteRenderer>(), Sprite(headerMoves.gameObject, "Digit 2").GetComponent<SpriteRenderer>() };
+			headerMoves.digits = new[] { BoardPrefabs.Sprite(headerMoves.gameObject, "Digit 1", true).GetComponent<SpriteRenderer>(), BoardPrefabs.Sprite(headerMoves.gameObject, "Digit 2", true).GetComponent<SpriteRenderer>() };
 			headerMoves.numbers = new Sprite[10];
 			headerMoves.MoveAddEffect = Build.Child(headerMoves.gameObject, "MoveAddEffect", false);
-			headerMoves.ParticleEffects = new[] { Fx(headerMoves.gameObject, "Particles") };
+			headerMoves.ParticleEffects = new[] { BoardPrefabs.Fx(headerMoves.gameObject, "Particles", false) };
 
 			var headerTimer = Build.Add<HeaderTimer>(Build.Obj("HeaderTimer"));
-			headerTimer.minuteSprite = Sprite(headerTimer.gameObject, "Minutes").GetComponent<SpriteRenderer>();
-			headerTimer.secondsSprite1 = Sprite(headerTimer.gameObject, "Seconds 1").GetComponent<SpriteRenderer>();
-			headerTimer.secondsSprite2 = Sprite(headerTimer.gameObject, "Seconds 2").GetComponent<SpriteRenderer>();
+			headerTimer.minuteSprite = BoardPrefabs.Sprite(headerTimer.gameObject, "Minutes", true).GetComponent<SpriteRenderer>();
+			headerTimer.secondsSprite1 = BoardPrefabs.Sprite(headerTimer.gameObject, "Seconds 1", true).GetComponent<SpriteRenderer>();
+			headerTimer.secondsSprite2 = BoardPrefabs.Sprite(headerTimer.gameObject, "Seconds 2", true).GetComponent<SpriteRenderer>();
 			headerTimer.numbers = new Sprite[10];
 
 			var fruitCounter = Build.Add<FruitCounter>(Build.Obj("FruitCounter"));
 			fruitCounter.spriteRenderer = Build.Add<SpriteRenderer>(fruitCounter.gameObject);
 			fruitCounter.digits = new Sprite[10];
 			fruitCounter.DropEffect = Build.Child(fruitCounter.gameObject, "DropEffect", false);
-			fruitCounter.ParticleEffects = new[] { Fx(fruitCounter.gameObject, "Particles") };
+			fruitCounter.ParticleEffects = new[] { BoardPrefabs.Fx(fruitCounter.gameObject, "Particles", false) };
 
 			// The UI.
 			var canvas = UI("Canvas", null);
-			var leftGate = UI("LeftGate", canvas);
-			var rightGate = UI("RightGate", canvas);
-			leftGate.anchoredPosition = new Vector2(20f, 0f);
-			rightGate.anchoredPosition = new Vector2(-20f, 0f);
+			var leftGate = UI("LeftGate", canvas, 20f);
+			var rightGate = UI("RightGate", canvas, -20f);
 
 			var header = UI("Header", canvas);
-			var headerTitle = Label(header, "HeaderTitle", "");
+			var headerTitle = Scenes.Label("HeaderTitle", header);
 
 			var boardHeader = BoardHeader(canvas);
 
-			var headerBoard = HeaderBoardBar(canvas);
+			// The coins and idols bar; its menu buttons are off in a level.
+			var headerBoard = UI("HeaderBoard", canvas);
+			Scenes.HeaderBar(headerBoard.gameObject, Build.Obj("NavigationButtons", headerBoard, false), headerBoard);
 
 			var grayWindow = Build.Obj("GrayWindow", canvas.transform, false);
 			var backButton = Build.Obj("BackButton", canvas.transform, false);
 
 			var objectives = Window("LevelObjectives", canvas);
 			var levelObjectives = Build.Add<LevelObjectives>(objectives.gameObject);
-			levelObjectives.ObjectivesText = Label(objectives, "ObjectivesText", "");
+			levelObjectives.ObjectivesText = Scenes.Label("ObjectivesText", objectives);
 			levelObjectives.Stars = Stars(objectives);
 			levelObjectives.IdolSparkles = Build.Obj("IdolSparkles", objectives.transform, false);
 			levelObjectives.StarImagesOff = Images(objectives, "StarOff", 3);
@@ -230,8 +222,8 @@ namespace Host
 
 			var cleared = Window("LevelCleared", canvas);
 			var levelCleared = Build.Add<LevelCleared>(cleared.gameObject);
-			levelCleared.ScoreText = Label(cleared, "ScoreText", "0");
-			levelCleared.BestScoreText = Label(cleared, "BestScoreText", "0");
+			levelCleared.ScoreText = Scenes.Label("ScoreText", cleared, "0");
+			levelCleared.BestScoreText = Scenes.Label("BestScoreText", cleared, "0");
 			levelCleared.Stars = Stars(cleared);
 			levelCleared.IdolImage = Build.Add<Image>(Build.Obj("Idol", cleared.transform, false));
 			levelCleared.FlashEffect = Build.Obj("FlashEffect", cleared.transform, false);
@@ -244,19 +236,19 @@ namespace Host
 
 			// Shown while the board celebrates; its animation hides it again.
 			var clearedMessage = UI("LevelClearedMessage", canvas);
-			Label(clearedMessage, "Text", "Level Cleared!");
+			Scenes.Label("Text", clearedMessage, "Level Cleared!");
 			Build.Add<EffectEnd>(clearedMessage.gameObject).Seconds = 2f;
 			clearedMessage.gameObject.SetActive(false);
 
 			var failed = Window("MissionFailed", canvas);
-			var failedText = Label(failed, "MissionFailedText", "");
+			var failedText = Scenes.Label("MissionFailedText", failed);
 
 			var outOfMoves = Window("OutOfMoves", canvas);
 			var watchAd = Build.Add<OutOfMovesWatchAd>(outOfMoves.gameObject);
 			var watchButton = UI("WatchAdButton", outOfMoves);
 			watchAd.ButtonImage = Build.Add<Image>(watchButton.gameObject);
 			watchAd.ViewadButton = Build.Add<global::Button>(watchButton.gameObject);
-			watchAd.WatchAdText = Label(watchButton, "Text", "Watch a video");
+			watchAd.WatchAdText = Scenes.Label("Text", watchButton, "Watch a video");
 			watchAd.WatchAdOutLine = Build.Add<Outline>(watchAd.WatchAdText.gameObject);
 			watchAd.WatchAdShadow = Build.Add<Shadow>(watchAd.WatchAdText.gameObject);
 
@@ -264,11 +256,11 @@ namespace Host
 			var shopWindow = Build.Add<Shop>(shop.gameObject);
 			shopWindow.CoinPrices = new Text[6];
 			for (int i = 0; i < 6; i++)
-				shopWindow.CoinPrices[i] = Label(shop, "Price " + i, "");
+				shopWindow.CoinPrices[i] = Scenes.Label("Price " + i, shop);
 
 			var loading = Window("Loading", canvas);
 			loading.anchoredPosition = Vector2.zero;
-			var loadingText = Label(loading, "LoadingText", "");
+			var loadingText = Scenes.Label("LoadingText", loading);
 
 			var inventoryRect = Window("Inventory", canvas);
 			var inventory = Build.Add<Inventory>(inventoryRect.gameObject);
@@ -289,7 +281,7 @@ namespace Host
 			// The pause window's sound and music toggles.
 			var settingsRect = UI("Settings", pauseRect);
 			var settings = Build.Add<SettingsWindow>(settingsRect.gameObject);
-			settings.ConnectText = Label(settingsRect, "ConnectText", "");
+			settings.ConnectText = Scenes.Label("ConnectText", settingsRect);
 			settings.MusicSlider = Build.Add<Slider>(Build.Obj("MusicSlider", settings.transform));
 			settings.SoundSlider = Build.Add<Slider>(Build.Obj("SoundSlider", settings.transform));
 			settings.MenuConnectButton = Build.Obj("ConnectButton", settings.transform, false);
@@ -299,7 +291,7 @@ namespace Host
 
 			var noMoves = Window("NoPossibleMoves", canvas);
 			noMoves.anchoredPosition = new Vector2(0f, 1500f);
-			Label(noMoves, "Text", "No more moves!");
+			Scenes.Label("Text", noMoves, "No more moves!");
 
 			var tutorialRect = Window("Tutorial", canvas);
 			tutorialRect.anchoredPosition = new Vector2(0f, -1500f);
@@ -307,7 +299,7 @@ namespace Host
 			hint.ArrowRect = UI("Arrow", tutorialRect);
 			hint.ArrowRect.gameObject.SetActive(false);
 			hint.ContinueButton = Build.Obj("ContinueButton", tutorialRect.transform, false);
-			hint.TutotialText = Label(tutorialRect, "TutorialText", "");
+			hint.TutotialText = Scenes.Label("TutorialText", tutorialRect);
 			hint.HintHandObj = hand;
 			hint.CellOverGround = BoardPrefabs.CellOverGround();
 
@@ -355,8 +347,8 @@ namespace Host
 		{
 			var rect = UI("GameBoardHeader", canvas);
 			var h = Build.Add<GameBoardHeader>(rect.gameObject);
-			h.ScoreText = Label(rect, "ScoreText", "0");
-			h.MovesText = Label(rect, "MovesText", "");
+			h.ScoreText = Scenes.Label("ScoreText", rect, "0");
+			h.MovesText = Scenes.Label("MovesText", rect);
 			h.StarProgresssImage = Build.Add<Image>(Build.Obj("StarProgress", rect.transform));
 			h.Stars = Hidden(rect, "Star", 3);
 			h.StarEffects = Hidden(rect, "StarEffect", 3);
@@ -382,7 +374,7 @@ namespace Host
 				var counter = UI("Counter", b);
 				counter.gameObject.SetActive(false);
 				h.BoosterCounters[i] = counter.gameObject;
-				h.BoosterCounterTexts[i] = Label(counter, "Count", "");
+				h.BoosterCounterTexts[i] = Scenes.Label("Count", counter);
 			}
 			string[] spells = { "Inferno", "Vines", "Whirlpool", "Storm" };
 			h.SpellRects = new RectTransform[4];
@@ -399,60 +391,28 @@ namespace Host
 			var leric = UI("RelicCounter", rect);
 			leric.gameObject.SetActive(false);
 			h.LericCounter = leric.gameObject;
-			h.LericCounterText = Label(leric, "Text", "");
-			return rect;
-		}
-
-		// The coins and idols bar (HeaderBoard); its menu buttons are off in a level.
-		static RectTransform HeaderBoardBar(RectTransform canvas)
-		{
-			var rect = UI("HeaderBoard", canvas);
-			var hb = Build.Add<HeaderBoard>(rect.gameObject);
-			hb.NavigationButtons = Build.Obj("NavigationButtons", rect.transform, false);
-			hb.CoinsCount = Label(rect, "CoinsCount", "");
-			hb.IdolCount = Label(rect, "IdolCount", "");
-			hb.SpinTimerText = Label(rect, "SpinTimerText", "");
-			var spin = UI("SpinWheelButton", rect);
-			hb.SpinWheelButtonRect = spin;
-			hb.SpinWheelButton = Build.Add<global::Button>(spin.gameObject);
-			hb.SpinWheelIcon = UI("SpinWheelIcon", spin);
+			h.LericCounterText = Scenes.Label("Text", leric);
 			return rect;
 		}
 
 		// ---- helpers ----
 
-		static RectTransform UI(string name, RectTransform parent)
+		static RectTransform UI(string name, RectTransform parent, float x = 0, float y = 0, bool active = true)
 		{
-			var go = Build.Obj(name, parent != null ? parent.transform : null);
-			return Build.Add<RectTransform>(go);
+			return Scenes.Rect(Scenes.Ui(name, parent, x, y, active));
 		}
 
 		// A window that starts closed, below the screen where WindowManager slides it in from.
 		static RectTransform Window(string name, RectTransform canvas)
 		{
-			var rect = UI(name, canvas);
-			rect.anchoredPosition = new Vector2(0f, -2000f);
-			rect.gameObject.SetActive(false);
-			return rect;
-		}
-
-		static Text Label(RectTransform parent, string name, string text)
-		{
-			var go = Build.Obj(name, parent.transform);
-			Build.Add<RectTransform>(go);
-			var t = Build.Add<Text>(go);
-			t.text = text;
-			return t;
+			return UI(name, canvas, 0f, -2000f, false);
 		}
 
 		static RectTransform[] Stars(RectTransform parent)
 		{
 			var stars = new RectTransform[3];
 			for (int i = 0; i < 3; i++)
-			{
-				stars[i] = UI("Star " + (i + 1), parent);
-				stars[i].gameObject.SetActive(false);
-			}
+				stars[i] = UI("Star " + (i + 1), parent, 0, 0, false);
 			return stars;
 		}
 
@@ -470,21 +430,6 @@ namespace Host
 			for (int i = 0; i < n; i++)
 				list[i] = Build.Obj(name + " " + (i + 1), parent.transform, false);
 			return list;
-		}
-
-		static GameObject Sprite(GameObject parent, string name, bool active = true)
-		{
-			var go = Build.Child(parent, name, active);
-			Build.Add<SpriteRenderer>(go);
-			return go;
-		}
-
-		static GameObject Fx(GameObject parent, string name)
-		{
-			var go = Build.Child(parent, name, false);
-			Build.Add<ParticleSystem>(go);
-			Build.Add<Renderer>(go);
-			return go;
 		}
 	}
 }

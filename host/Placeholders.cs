@@ -86,20 +86,13 @@ namespace Host
 				var go = Build.Child(owner, name);
 				if (t == typeof(Transform))
 					return go.transform;
-				return AddComponent(go, Concrete(t));
+				return AddComponent(go, t);
 			}
 			UnityEngine.Object asset;
 			try { asset = (UnityEngine.Object)Activator.CreateInstance(t, true); }
 			catch (MissingMethodException) { asset = (UnityEngine.Object)Activator.CreateInstance(t, 1, 1); }
 			asset.name = name;
 			return asset;
-		}
-
-		static Type Concrete(Type t)
-		{
-			if (!t.IsAbstract)
-				return t;
-			return EngineAssembly.GetTypes().First(s => !s.IsAbstract && t.IsAssignableFrom(s) && s.Namespace == t.Namespace);
 		}
 
 		static Component AddComponent(GameObject go, Type t)

@@ -40,7 +40,7 @@ namespace Host
 			return Build.Add<Image>(Ui(name, parent, 0, 0, active));
 		}
 
-		static RectTransform Rect(GameObject go)
+		public static RectTransform Rect(GameObject go)
 		{
 			return go.GetComponent<RectTransform>();
 		}
@@ -56,6 +56,22 @@ namespace Host
 			Build.Add<EventSystem>(Build.Obj("EventSystem"));
 			Build.Add<ControlKit>(Build.Obj("ControlKit"));
 			return cam;
+		}
+
+		// The coins and idols bar (HeaderBoard) on bar: its counters and spin wheel button under
+		// labels, its menu buttons in navigation.
+		public static HeaderBoard HeaderBar(GameObject bar, GameObject navigation, Transform labels)
+		{
+			var hb = Build.Add<HeaderBoard>(bar);
+			hb.NavigationButtons = navigation;
+			hb.CoinsCount = Label("Coins Count", labels);
+			hb.IdolCount = Label("Idol Count", labels);
+			hb.SpinTimerText = Label("Spin Timer", labels);
+			var spinButton = Ui("Spin Wheel Button", labels, 250, 0);
+			hb.SpinWheelButton = Build.Add<Button>(spinButton);
+			hb.SpinWheelButtonRect = Rect(spinButton);
+			hb.SpinWheelIcon = Rect(Ui("Spin Wheel Icon", spinButton.transform));
+			return hb;
 		}
 
 		static void MenuLevel()
@@ -124,18 +140,7 @@ namespace Host
 			ch.HeaderTitleText = Label("Title", header.transform, "Chapters");
 			ch.HeaderNavigation = Ui("Navigation", header.transform);
 			ch.BackButton = Ui("Back Button", header.transform, -300, 0, false);
-
-			var hb = Build.Add<HeaderBoard>(header);
-			var nav = ch.HeaderNavigation.transform;
-			hb.NavigationButtons = ch.HeaderNavigation;
-			hb.CoinsCount = Label("Coins Count", nav);
-			hb.IdolCount = Label("Idol Count", nav);
-			hb.SpinTimerText = Label("Spin Timer", nav);
-			var spinButton = Ui("Spin Wheel Button", nav, 250, 0);
-			hb.SpinWheelButton = Build.Add<Button>(spinButton);
-			hb.SpinWheelButtonRect = Rect(spinButton);
-			hb.SpinWheelIcon = Rect(Ui("Spin Wheel Icon", spinButton.transform));
-			Ui("Shop Button", nav, -250, 0);
+			HeaderBar(header, ch.HeaderNavigation, ch.HeaderNavigation.transform);
 
 			var body = Ui("Chapters Body", c, 0, -2000);
 			ch.ChaptersRect = Rect(body);
@@ -256,15 +261,8 @@ namespace Host
 			// The shop's purchase refreshes HeaderBoard.current (Shop.cs:120): a bar whose
 			// navigation is hidden, as the map shows its own coin counter.
 			var bar = Ui("Header Board", cv, 0, 2000);
-			var hb = Build.Add<HeaderBoard>(bar);
-			hb.NavigationButtons = Ui("Navigation", bar.transform, 0, 0, false);
-			hb.CoinsCount = Label("Coins Count", hb.NavigationButtons.transform);
-			hb.IdolCount = Label("Idol Count", hb.NavigationButtons.transform);
-			hb.SpinTimerText = Label("Spin Timer", hb.NavigationButtons.transform);
-			var spinButton = Ui("Spin Wheel Button", hb.NavigationButtons.transform);
-			hb.SpinWheelButton = Build.Add<Button>(spinButton);
-			hb.SpinWheelButtonRect = Rect(spinButton);
-			hb.SpinWheelIcon = Rect(Ui("Spin Wheel Icon", spinButton.transform));
+			var barNav = Ui("Navigation", bar.transform, 0, 0, false);
+			HeaderBar(bar, barNav, barNav.transform);
 
 			var sel = Build.Add<LevelSelection>(Ui("Level Selection", cv));
 			var st = sel.transform;
