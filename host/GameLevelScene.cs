@@ -233,7 +233,7 @@ namespace Host
 			levelCleared.StarImagesOff = Images(cleared, "StarOff", 3);
 			levelCleared.StarImagesOn = Images(cleared, "StarOn", 3);
 			levelCleared.IdolSprites = new Sprite[2];
-			Label(UI("ShareButton", cleared), "Text", "Share");
+			Scenes.Label("Text", UI("Share Button", cleared), "Share");
 
 			// Shown while the board celebrates; its animation hides it again.
 			var clearedMessage = UI("LevelClearedMessage", canvas);
