@@ -125,7 +125,7 @@ namespace Game.Tests
 		}
 
 		// Job 9: level 1's tutorial takes only its own moves, then play resumes; the idle hand
-		// shows a move; a board with no move left is reshuffled.
+		// shows a move; a board with no move left is reshuffled; level 99's tutorial.
 		[Fact]
 		public void HelpTutorialHintAndReshuffle()
 		{
@@ -162,6 +162,20 @@ namespace Game.Tests
 			Assert.Equal(0, Move(0, 0, "right"));
 			Assert.True(Board.GetHint().length > 0);
 			Assert.True(Full());
+
+			// Level 99's tutorial: its two moves set off the golds beside the skull, which breaks
+			// on the second blast; then play.
+			Play.LoadLevel(99, 98);
+			Assert.Equal(GameManager.GameModes.Hint, Game.GameMode);
+			Play.Click("HintManager.OnContinueButtonPressed");
+			Play.Wait(2);
+			Host.Game.Swipe(6, 5, "up");
+			Play.Wait(3);
+			Assert.NotNull(Board.GetBlockAtLocation(4, 6));
+			Host.Game.Swipe(2, 6, "down");
+			Play.Wait(5);
+			Assert.Null(Board.GetBlockAtLocation(4, 6));
+			Assert.Equal(GameManager.GameModes.Play, Game.GameMode);
 			Play.NoErrors();
 		}
 

@@ -17,36 +17,53 @@ namespace Game.Tests
 			return path;
 		}
 
-		// Job 3: a locked chapter stays shut, swipes page the covers, Escape goes home, an
-		// unlocked chapter opens the Level Map.
+		// Job 3: a locked chapter stays shut, swipes page the covers, Escape goes home; chapter 2,
+		// open once level 81 is, shows levels 81 to 99 on its Level Map, then "Coming soon", and
+		// its levels play on the Deep Jungle background.
 		[Fact]
 		public void ChaptersPageAndOpenTheUnlockedOne()
 		{
-			Chapters();
+			Chapters(80);
 			var ch = Play.Find<global::Chapters>();
-			Play.Click("Chapters.OnChapterSelect", "1");
+			Play.Click("Chapters.OnChapterSelect", "2");
 			Play.Wait(2);
 			Assert.Equal("Chapters", Play.Scene);
+			Assert.Equal(-850, ch.ChaptersListRect.anchoredPosition.x);
 			Host.Game.Swipe(0, 0, "left");
 			Play.Wait(2);
-			Assert.Equal(-850, ch.ChaptersListRect.anchoredPosition.x);
+			Assert.Equal(-1700, ch.ChaptersListRect.anchoredPosition.x);
 			Host.Game.Swipe(0, 0, "right");
 			Play.Wait(2);
-			Assert.Equal(0, ch.ChaptersListRect.anchoredPosition.x);
+			Assert.Equal(-850, ch.ChaptersListRect.anchoredPosition.x);
 			Host.Game.Escape();
 			Play.WaitFor("MenuLevel");
 			Play.Wait(2);
 			Play.Click("MainMenu.OnPlayClick");
 			Play.WaitFor("Chapters");
 			Play.Wait(1);
-			Play.Click("Chapters.OnChapterSelect", "0");
+			Play.Click("Chapters.OnChapterSelect", "1");
 			Play.WaitFor("Level Map");
-			Assert.Equal(0, LevelFactory.CurrentChapter);
+			Assert.Equal(1, LevelFactory.CurrentChapter);
+			Play.Wait(2);
+			var sel = Play.Find<LevelSelection>();
+			Assert.Equal("81", sel.Levels[0].Find("Text").GetComponent<Text>().text);
+			Assert.False(sel.ComingSoon.activeSelf);
+			Host.Game.Swipe(0, 0, "left");
+			Play.Wait(3);
+			Assert.Equal("99", sel.Levels[2].Find("Text").GetComponent<Text>().text);
+			Assert.False(sel.Levels[3].gameObject.activeSelf);
+			Assert.True(sel.ComingSoon.activeSelf);
+			Host.Game.Swipe(0, 0, "right");
+			Play.Wait(3);
+			Play.Click("LevelSelection.OnLevelSelect", "1");
+			Play.WaitFor("GameLevel");
+			Assert.Equal(81, GameManager.current.getLevel().LevelNumber);
+			Assert.Equal("Deep Jungle(Clone)", GameManager.current.GameBackground.name);
 			Play.NoErrors();
 		}
 
-		// Job 4: Escape back to Chapters; a locked level and a missing one (page 2, slot 9 is
-		// level 25 of 24) stay on the map; an unlocked one opens GameLevel with that level.
+		// Job 4: Escape back to Chapters; a locked level stays on the map, also after paging;
+		// an unlocked one opens GameLevel with that level.
 		[Fact]
 		public void LevelMapOpensOnlyUnlockedLevels()
 		{
@@ -198,7 +215,7 @@ namespace Game.Tests
 
 		// ScoreManager's rules: completing a level unlocks the next; stars and best score are
 		// each kept only when better; a 3-star level is an idol; the last level stays the last
-		// unlocked and chapter 2 (levels 81+) stays locked; all kept in PlayerPrefs.
+		// unlocked and has chapter 2 (levels 81+) open, chapter 3 locked; all kept in PlayerPrefs.
 		[Fact]
 		public void ScoreManagerUnlocksAndKeepsTheBest()
 		{
@@ -220,8 +237,8 @@ namespace Game.Tests
 			Assert.Equal(1, sm.GetIdols());
 			Assert.Equal(1, sm.GetChapterIdols(0));
 			Assert.Equal(LevelFactory.TotalLevels, sm.GetLastUnlockedLevel());
-			Assert.True(sm.IsChapterUnlocked(0));
-			Assert.False(sm.IsChapterUnlocked(1));
+			Assert.True(sm.IsChapterUnlocked(1));
+			Assert.False(sm.IsChapterUnlocked(2));
 			Play.NoErrors();
 		}
 	}
