@@ -13,8 +13,8 @@ namespace Host
 		static readonly Type[] TooGeneric = { typeof(UnityEngine.Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour) };
 
 		// Fields whose null is state the script reads (a crate without parent or child, a jewel
-		// without time bonus, a captain that fetches its own components when anim is unset).
-		public static readonly HashSet<string> LeaveNull = new HashSet<string> { "Captain.anim", "Crate.Parent", "Crate.Child", "Jewel.TimeBonus", "SocialManager.MyPicture" };
+		// without time bonus).
+		public static readonly HashSet<string> LeaveNull = new HashSet<string> { "Crate.Parent", "Crate.Child", "Jewel.TimeBonus", "SocialManager.MyPicture" };
 
 		// root and every object under it (inactive ones too).
 		public static void Fill(GameObject root)

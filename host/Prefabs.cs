@@ -54,8 +54,7 @@ namespace Host
 			sm.SpellBookOpenClose = new AudioClip[2];
 		}
 
-		// The captain Dialogue puts on the map's cut-scenes; anim is left unset so that
-		// Captain.Init fetches its own Animator, SpriteRenderer and AudioSource (Captain.cs:53).
+		// The captain Dialogue puts on the map's cut-scenes, its Animator set as the Inspector sets it.
 		public static GameObject Captain()
 		{
 			if (captain)
@@ -63,8 +62,9 @@ namespace Host
 			captain = FieldPrefab("Captain");
 			Build.Add<SpriteRenderer>(captain);
 			Build.Add<AudioSource>(captain);
-			Build.Add<Animator>(captain);
+			var anim = Build.Add<Animator>(captain);
 			var c = Build.Add<Captain>(captain);
+			c.anim = anim;
 			c.LaughSounds = new AudioClip[4];
 			c.AngrySounds = new AudioClip[1];
 			c.Mumbles = new AudioClip[7];
@@ -120,9 +120,9 @@ namespace Host
 			ds.Prizes = new GameObject[10];
 			for (int i = 0; i < 10; i++)
 			{
-				// Prize i is upright when the wheel stands at 36 * (i + 1) degrees (DailySpin.cs:133).
+				// Prize i is upright when the wheel stands at 36 * i + 26 degrees (DailySpin.cs:112-133).
 				ds.Prizes[i] = Build.Child(ds.Wheel, "Prize " + (i + 1));
-				ds.Prizes[i].transform.localRotation = Quaternion.Euler(0, 0, -36f * (i + 1));
+				ds.Prizes[i].transform.localRotation = Quaternion.Euler(0, 0, -(36f * i + 26f));
 			}
 			ds.Flipper = Build.Child(go, "Flipper");
 			ds.CloseButton = Build.Child(go, "CloseSpin");

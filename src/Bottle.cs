@@ -56,8 +56,8 @@ public class Bottle : MonoBehaviour {
 	 bool floating=true;
 	while (floating){
 		int StartPos=0;
-		// FloatSeed only offsets the first rise so several bottles bob out of step; it is cleared
-		// after one use.
+		// FloatSeed only shortens the first rise and fall alike so several bottles bob out of step;
+		// it is cleared after one use.
 		if (FloatSeed>0){
 			StartPos=FloatSeed;
 			FloatSeed=0;
@@ -67,7 +67,7 @@ public class Bottle : MonoBehaviour {
 	 	transform.position=new Vector3(transform.position.x,transform.position.y+0.01f,transform.position.z);
 	 	yield return new WaitForSeconds(0.05f);	 	
 	 }
-	 for (int i=0;i<10;i++)
+	 for (int i=StartPos;i<10;i++)
 	 {	 	
 	 	transform.position=new Vector3(transform.position.x,transform.position.y-0.01f,transform.position.z);
 	 	yield return new WaitForSeconds(0.05f);

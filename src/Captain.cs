@@ -48,10 +48,10 @@ public class Captain : MonoBehaviour {
 
 	void Init()
 	{
-		// Using anim as the flag means that when anim is set in the Inspector, the sprite renderer
-		// and audio source are never fetched here.
-		if (anim == null) {
-			anim = GetComponent<Animator>();
+		// The sprite renderer and audio source are fetched whether or not anim was set in the
+		// Inspector.
+		if (anim == null) anim = GetComponent<Animator>();
+		if (audioSource == null) {
 			spriteRenderer = GetComponent<SpriteRenderer>();
 			audioSource = GetComponent<AudioSource>();
 			audioSource.volume = SoundManager.current.SoundVolume / 100f;
@@ -269,6 +269,8 @@ public class Captain : MonoBehaviour {
 		StopAllCoroutines ();
 		Init ();
 		anim.enabled = true;
+		// A sigh cut short leaves the animator slowed, so idle plays at full speed again.
+		anim.speed = 1;
 		anim.ResetTrigger ("idle");
 		anim.ResetTrigger ("talk");
 		anim.ResetTrigger ("angry");

@@ -149,11 +149,8 @@ public class Chapters : MonoBehaviour {
 		SceneManager.LoadSceneAsync("Level Map");
 	}
 
-    /// <summary>
-    /// Unlike the other buttons, this checks only _allowMove and not WindowManager.IsMoving.
-    /// </summary>
     public void OnBonusLevelSelect() {
-        if (!_allowMove)
+        if (!AllowClick())
             return;
         _allowClick = false;
 

@@ -20,10 +20,12 @@ public class Crusty : MonoBehaviour {
 	public GameObject[] Eyebrows;
 
 	public Sprite AngryFace;
+	Vector3[] eyebrowPositions;
 
 	// Use this for initialization
 	void Awake () 
 	{
+		eyebrowPositions = new Vector3[] { Eyebrows[0].transform.localPosition, Eyebrows[1].transform.localPosition };
 		spriteRenderer = GetComponent<SpriteRenderer> ();
 		audioSource = GetComponent<AudioSource> ();
         audioSource.volume = SoundManager.current.SoundVolume / 100f;
@@ -41,6 +43,9 @@ public class Crusty : MonoBehaviour {
 		Eyebrows[1].SetActive (true);
 		Mouth.transform.localScale = new Vector3(0.7f, 0.7f, 1);
 		Bubble.transform.localScale = new Vector3(0.5f, 0.5f, 1);
+		// A sleep cut short leaves the eyebrows part-way down, so each starts from its place.
+		Eyebrows[0].transform.localPosition = eyebrowPositions[0];
+		Eyebrows[1].transform.localPosition = eyebrowPositions[1];
 
 		float starttime = Time.time;
 

@@ -107,17 +107,17 @@ public class DailySpin : MonoBehaviour {
 
 		yield return new WaitForSeconds (1f);
 
-		// The wheel has ten 36-degree sectors. This nudges the resting angle until its remainder
-		// within a sector crosses 26, so the wheel stops at the same offset in every sector.
+		// The wheel has ten 36-degree sectors. This nudges the resting angle toward a remainder of
+		// 26 within its sector, so the wheel stops at the same offset in every sector.
 		float alignDegree = Wheel.transform.rotation.eulerAngles.z % 36f;
 		if (alignDegree > 26f) {
 			while (Wheel.transform.rotation.eulerAngles.z % 36f > 26f) {
-				Wheel.transform.Rotate (new Vector3 (0f, 0f, 5f * Time.deltaTime));
+				Wheel.transform.Rotate (new Vector3 (0f, 0f, -5f * Time.deltaTime));
 				yield return null;
 			}
 		} else {
 			while (Wheel.transform.rotation.eulerAngles.z % 36f < 26f) {
-				Wheel.transform.Rotate (new Vector3 (0f, 0f, -5f * Time.deltaTime));
+				Wheel.transform.Rotate (new Vector3 (0f, 0f, 5f * Time.deltaTime));
 				yield return null;
 			}
 		}
@@ -127,8 +127,7 @@ public class DailySpin : MonoBehaviour {
 		yield return new WaitForSeconds(0.7f);
 
 		float degree = Wheel.transform.rotation.eulerAngles.z / 36f;
-		// First guess from the angle, e.g. z = 180 gives 180/36 = 5, so index 4. At z near 0 this
-		// gives -1, so it relies on the loop below overriding it.
+		// First guess from the angle, e.g. z = 170 gives 170/36 = 4.7, rounded to 5, so index 4.
 		int prizeIndex = Mathf.RoundToInt (degree)-1;
 
 		// Whichever prize has its world rotation within 10 degrees of upright wins; if several

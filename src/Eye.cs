@@ -142,7 +142,6 @@ public class Eye : Crate
 
 				if (HitSound) {
 					SoundManager.current.PlaySound (HitSound);
-					SoundManager.current.PlaySound (HitSound);
 				}
 				HitEffect.SetActive (true);
 				spriteRenderer.sprite = Stage2 [_frame];

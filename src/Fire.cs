@@ -179,6 +179,7 @@ public class Fire : MonoBehaviour
 
 					jewel.gameObject.SetActive (false);
 					LastInfernoSpreadTime = Time.time;
+					lastLevelMoveCount = GameManager.current.LevelMoveStats;
 
 					if (allowFastSpreadSound) {
 						SoundManager.current.PlayCreateFireSound(1);

@@ -21,9 +21,8 @@ public class FireBooster : MonoBehaviour {
         Transform myTransform = transform;
         Vector3 _start = myTransform.position;
         
-        // i never reaches 60, so the last frame sits at 59/60 of the way and never lands exactly
-        // on destination.
-        for (int i = 0; i < 60; i++) {
+        // The last of the 60 steps lands exactly on destination.
+        for (int i = 1; i <= 60; i++) {
             myTransform.position = Vector3.Lerp(_start, destination, ((float)i / 60f));
             yield return null;
         }

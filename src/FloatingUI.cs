@@ -43,6 +43,8 @@ public class FloatingUI : MonoBehaviour
                 delta = Time.time;
                 yield return null;
             }
+            // The frame between cycles moves nothing, so the next rise counts only its own frames.
+            delta = Time.time;
             yield return null;
         }
     }

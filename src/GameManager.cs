@@ -1808,7 +1808,7 @@ public class GameManager : MonoBehaviour {
 			String[] pickFrom = {"Crate", "CrateChain", "CrateChainLock", "Fire", "FireChain", "FireChainLock", 
 				"Inferno", "InfernoChain", "InfernoChainLock", "SoftRock1", "SoftRock2", "SoftRockChain", "SoftRockChainLock", 
 				"HardRock1", "HardRock2", "HardRock3", "HardRockChain", "HardRockChainLock", "Blaze", "BlazeChain", "BlazeChainLock"};
-			AddItem(pickFrom[UnityEngine.Random.Range(0, pickFrom.Length - 1)], column, row);
+			AddItem(pickFrom[UnityEngine.Random.Range(0, pickFrom.Length)], column, row);
 			break;
 
 		case "SoftBoulder":

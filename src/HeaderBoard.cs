@@ -93,6 +93,8 @@ public class HeaderBoard : MonoBehaviour {
             }
             CoinsCount.text = displayingCoins.ToString();
             yield return null;
+            // The balance is read again, so a refresh still running eases toward the newest one.
+            _newCoins = ShopManager.current.GetCoins();
         }
     }
 

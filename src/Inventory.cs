@@ -74,7 +74,8 @@ public class Inventory : MonoBehaviour {
 	}
 
 	public void BuyBooster(int item){
-		if (LockIcons [item].activeSelf) {
+		// As for Escape, a buy waits until no close or shop slide is running.
+		if (LockIcons [item].activeSelf || WindowManager.current.IsMoving || !_allowClick) {
 			return;
 		}
 

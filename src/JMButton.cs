@@ -16,6 +16,14 @@ public class JMButton : MonoBehaviour {
 		defaultSize = transform.localScale;
 	}
 
+	// Hiding the object stops a bounce part-way, so its flag and scale are put back here.
+	void OnDisable() {
+		if (isShowingClickEffect) {
+			isShowingClickEffect = false;
+			transform.localScale = defaultSize;
+		}
+	}
+
 	void Update() {
 		if (Pulse && !isShowingClickEffect) {
 			frameNo += PulseSpeed;

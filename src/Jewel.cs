@@ -317,7 +317,7 @@ public class Jewel : MonoBehaviour {
 						velocity = Vector3.zero;
 						StopCoroutine("Bounce");
 						IsBouncing = true;
-						StartCoroutine(Bounce());
+						StartCoroutine("Bounce");
 					}
 				}
 			}
@@ -352,8 +352,8 @@ public class Jewel : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Ends the bounce at once and snaps the piece onto its grid cell. The coroutine is stopped by
-	/// name, so this works only for runs started by that name.
+	/// Ends the bounce at once and snaps the piece onto its grid cell. The bounce is started by name,
+	/// so stopping it by name works.
 	/// </summary>
 	public void StopBounce() {
 		StopCoroutine("Bounce");
@@ -580,7 +580,7 @@ public class Jewel : MonoBehaviour {
 	private IEnumerator FadeInEffect(GameObject effectObject){
 		effectObject.transform.localScale = new Vector3(1,0.1f,1);
 		for(int i = 0; i < 8; i++){
-			effectObject.transform.localScale = new Vector3(1,i/5f,1);
+			effectObject.transform.localScale = new Vector3(1,i/7f,1);
 			yield return null;
 		}
 		yield return null;

@@ -223,8 +223,7 @@ public class Level
     }
 
     /// <summary>
-    /// Counts goal types for display. Only the first three puzzle groups are counted, while
-    /// IsLevelCompleted also requires group 4.
+    /// Counts goal types for display; any of the four puzzle groups counts as the puzzle goal.
     /// </summary>
     public int GetTotalObjectives()
     {
@@ -244,7 +243,7 @@ public class Level
             objective++;
         }
 
-        if (PuzzleType >= 0 || PuzzleType2 >= 0 || PuzzleType3 >= 0)
+        if (PuzzleType >= 0 || PuzzleType2 >= 0 || PuzzleType3 >= 0 || PuzzleType4 >= 0)
         {
             objective++;
         }
@@ -1132,15 +1131,14 @@ public class Level
 
 
     /// <summary>
-    /// Random.Range(0, t) excludes t, so an element never stays in its own slot on a step. This is
-    /// Sattolo's variant, not a uniform Fisher-Yates shuffle: every result is a single cycle and no
-    /// cell keeps its first position when there are two or more.
+    /// A Fisher-Yates shuffle: Random.Range(0, t + 1) lets an element stay in its own slot, so
+    /// every order is equally likely.
     /// </summary>
     private static Cell[] ShuffleNeighbors(Cell[] neighbors)
     {
         for (int t = neighbors.Length - 1; t > 0; t--)
         {
-            int r = UnityEngine.Random.Range(0, t);
+            int r = UnityEngine.Random.Range(0, t + 1);
             Cell tmp = neighbors[t];
             neighbors[t] = neighbors[r];
             neighbors[r] = tmp;

@@ -103,11 +103,12 @@ public class LevelObjectives : MonoBehaviour
 			_objectives += "Solve the puzzle";
 			_objectivesAdded = true;
 		}
-		// The enemy goal is only appended when another goal was already listed, so a level whose
-		// only goal is enemies shows no enemy line.
-		if (_currentLevel.MapContainsEnemies() && _objectivesAdded)
+		if (_currentLevel.MapContainsEnemies())
 		{
-			_objectives += "\n";
+			if (_objectivesAdded)
+			{
+				_objectives += "\n";
+			}
 			_objectives += "Defeat the enemies";
 			_objectivesAdded = true;
 		}

@@ -261,8 +261,6 @@ public class MainMenu : MonoBehaviour
     {
         SoundManager.current.PlayClickSound();
 
-        Application.OpenURL(URLManager.FacebookPageNativeURL);
-
         didLeftApp = false;
 
         Application.OpenURL(URLManager.FacebookPageNativeURL);

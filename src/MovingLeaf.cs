@@ -22,6 +22,7 @@ public class MovingLeaf : MonoBehaviour {
 
 		_defaultRotation=rect.rotation.eulerAngles;
 		myTransform=transform;
+		_lastPosition=myTransform.position;
 		isMoving=false;
 		StartCoroutine(Animate());
 	}
@@ -46,8 +47,8 @@ public class MovingLeaf : MonoBehaviour {
 
 	IEnumerator MovingAnimation()
 	{	
-	// Repeats the swing only while vertical velocity is nonzero; idle sway resumes afterwards.
-	while (_velocity.y!=0)
+	// Repeats the swing while the leaf moves, as Update starts it; idle sway resumes afterwards.
+	while (_velocity.x!=0 || _velocity.y!=0)
 	{
 		float _target= _defaultRotation.z+12;
 		float _start=rect.rotation.eulerAngles.z;

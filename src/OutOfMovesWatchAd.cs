@@ -4,8 +4,8 @@ using UnityEngine.UI;
 using Elreno.Adrotator;
 
 /// <summary>
-/// Greys out the watch-ad button while no video is loaded, checking once a second for as long as
-/// the object lives.
+/// Greys out the watch-ad button while no video is loaded, checking once a second while the object
+/// is active.
 /// </summary>
 public class OutOfMovesWatchAd : MonoBehaviour 
 {
@@ -15,8 +15,8 @@ public class OutOfMovesWatchAd : MonoBehaviour
 	public Outline WatchAdOutLine;
 	public Shadow WatchAdShadow;
 	
-	// Use this for initialization
-	void Start () 
+	// Deactivating stops the check, so it starts again each time the object is shown.
+	void OnEnable () 
 	{
 		StartCoroutine(_CheckAds());
 	}

@@ -29,6 +29,8 @@ public class PauseMenu : MonoBehaviour
 
 	public void GoBackToMenu()
 	{
+		// Escape is ignored from here on, so Resume cannot hide the menu while the gates close.
+		allowClick = false;
 		Time.timeScale = 1.0f;
 		SoundManager.current.PlayClickSound();
 		StartCoroutine(_GoBackToMenu());
@@ -78,6 +80,7 @@ public class PauseMenu : MonoBehaviour
 	
 	public void Retry()
 	{
+		allowClick = false;
 		Time.timeScale = 1.0f;
 		SoundManager.current.PlayClickSound();
 		
@@ -96,8 +99,7 @@ public class PauseMenu : MonoBehaviour
 
 		//Save progress
 		int moves = 0;
-		// The moves and seconds default to 0 without a header, but GetScore still reads the header
-		// directly.
+		// The moves, seconds and score default to 0 without a header.
 		if (GameBoardHeader.current != null)
 		{
 			moves = GameBoardHeader.current.GetMovesLeft();
@@ -107,7 +109,7 @@ public class PauseMenu : MonoBehaviour
 		{
 			seconds = GameBoardHeader.current.GetSecondsLeft();
 		}
-		SocialManager.current.SaveLevelProgress( GameManager.current.getLevel().LevelNumber, 0, GameBoardHeader.current.GetScore(),0, moves, seconds, false, "restart");
+		SocialManager.current.SaveLevelProgress( GameManager.current.getLevel().LevelNumber, 0, GameBoardHeader.current != null ? GameBoardHeader.current.GetScore() : 0,0, moves, seconds, false, "restart");
 
 		// Reloading the active scene restarts the same level.
 		SceneManager.LoadScene(SceneManager.GetActiveScene().name);

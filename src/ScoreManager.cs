@@ -236,13 +236,14 @@ public class ScoreManager
         if (levelScores[level] < score)
             levelScores[level] = score;
 
+        bool newIdol = stars == 3 && levelStars[level] < 3;
         if (levelStars[level] < stars)
             levelStars[level] = stars;
 
 
-        // Checked after this run's stars are stored, so the new idol counts: a 3-star finish that
-        // brings the total to 10, 20, 30 and so on sets the flag.
-        if (stars == 3 && (GetIdols() % 10) == 0)
+        // Checked after this run's stars are stored, so the new idol counts: a first 3-star finish
+        // that brings the total to 10, 20, 30 and so on sets the flag.
+        if (newIdol && (GetIdols() % 10) == 0)
         {
             PlayerPrefs.SetString("Show-New-Bonus", "yes");
             Debug.Log("show new");

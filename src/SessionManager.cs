@@ -28,6 +28,8 @@ public class SessionManager : MonoBehaviour {
     public string LastOfferViewed = string.Empty;
     int LastFreeSpin;
     public int ServerTime;
+    // Seconds since startup when ServerTime was received.
+    int ServerTimeSetAt;
     public int LastLevel;
     public int LastLevelLoses;
     public int LastOfferViewTime;
@@ -249,18 +251,21 @@ public class SessionManager : MonoBehaviour {
 
     public int GetCurrentServerTime()
     {
-        return ServerTime + Mathf.FloorToInt(Time.realtimeSinceStartup);
+        return ServerTime + Mathf.FloorToInt(Time.realtimeSinceStartup) - ServerTimeSetAt;
     }
 
     public void SetServerTime(int _serverTime)
     {
         if(_serverTime > 1000000000)
+        {
             ServerTime = _serverTime;
+            ServerTimeSetAt = Mathf.FloorToInt(Time.realtimeSinceStartup);
+        }
     }
 
     public void ResetSpinTimer()
     {
-        LastFreeSpin = ServerTime + Mathf.FloorToInt(Time.realtimeSinceStartup);
+        LastFreeSpin = GetCurrentServerTime();
         SaveData();
     }
 
@@ -269,9 +274,9 @@ public class SessionManager : MonoBehaviour {
         if(ServerTime == 0)
             return 24 * 3600 - 1;
 
-        if (ServerTime + Mathf.FloorToInt(Time.realtimeSinceStartup) - LastFreeSpin > (24 * 3600 - 1))
+        if (GetCurrentServerTime() - LastFreeSpin > (24 * 3600 - 1))
             return 0;
-        int delta = (ServerTime + Mathf.FloorToInt(Time.realtimeSinceStartup) - LastFreeSpin);
+        int delta = (GetCurrentServerTime() - LastFreeSpin);
 
         int _return = (24 * 3600 - 1) - delta;
          

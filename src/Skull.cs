@@ -61,7 +61,6 @@ public class Skull : Crate
 
 				if (HitSound) {
 					SoundManager.current.PlaySound (HitSound);
-					SoundManager.current.PlaySound (HitSound);
 				}
 
 			} else {

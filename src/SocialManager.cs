@@ -370,7 +370,7 @@ public class SocialManager : MonoBehaviour
 
                 FB.FeedShare( 
                 friendId: string.Empty,
-                link: new Uri(InviteLink+"/?challenger="+(FB.IsLoggedIn?GetFBUserId():"guest")+"&ref=invite&platform="+"iOS"),
+                link: new Uri(InviteLink+"/?challenger="+(FB.IsLoggedIn?GetFBUserId():"guest")+"&ref=invite&platform="+JMUtil.GetPlatformTitle()),
                 linkName: "I just completed level "+levelNumber+" in Jewel Mash!",
                 linkCaption: "Can you beat my score?",
                 linkDescription: "Come and play Jewel Mash with me.",

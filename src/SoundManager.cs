@@ -446,7 +446,7 @@ public class SoundManager : MonoBehaviour{
 
     public void PlayLevelCompleteMusic()
     {
-        PlaySound(LevelCompleteSong);
+        PlayMusic(LevelCompleteSong);
     }
 
     //0 = close, 1= open

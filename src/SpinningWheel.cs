@@ -322,7 +322,7 @@ public class SpinningWheel : MonoBehaviour
 			}
 			else if (prize == 3)
 			{
-				_prizeNumber = 1;
+				_prizeNumber = 2;
 				_prizeCount = 1;
 			}
 			else

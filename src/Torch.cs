@@ -138,9 +138,9 @@ public class Torch : Crate
 					JewelCount++;
 				}
 			}
-
-			allowFastSpreadSound = true;
 		}
+
+		allowFastSpreadSound = true;
 
 		if (JewelCount > 0) {
 			Jewel jewel = Jewels [UnityEngine.Random.Range (0, JewelCount)];

@@ -9,8 +9,8 @@ public class lightScript : MonoBehaviour {
 	{
 		Impact = true;   
 		gameObject.GetComponent<Light>().intensity = 7f;   
-		// Signed square of the starting intensity: 7 gives 49, which sets how fast Update fades
-		// the light.
+		// Signed square of the starting intensity: 7 gives 49, so Update fades the light by about
+		// 17.6 a second.
 		Sqr = gameObject.GetComponent<Light>().intensity * gameObject.GetComponent<Light>().intensity * (gameObject.GetComponent<Light>().intensity < 0 ? -1 : 1);   
 	}
 
@@ -18,7 +18,7 @@ public class lightScript : MonoBehaviour {
 	{
 		if (Impact) 
 		{
-            gameObject.GetComponent<Light> ().intensity -= 1 / Time.deltaTime * Sqr * 0.0001f;
+            gameObject.GetComponent<Light> ().intensity -= Time.deltaTime * Sqr * 0.36f;
 			if (gameObject.GetComponent<Light> ().intensity <= 0) 
 			{
 				Destroy (gameObject);

@@ -39,7 +39,8 @@ namespace Elreno {
                 
                 if (_firstTouch.phase == TouchPhase.Began) {
                     // A touch that starts on a UI element can still swipe but is never reported as
-                    // a tap.
+                    // a tap. Each touch starts clear, as one that was cancelled never ended here.
+                    _cancelTap = false;
                     if (EventSystem.current.IsPointerOverGameObject(_firstTouch.fingerId)) {
                         _cancelTap = true;
                     }

@@ -75,6 +75,13 @@ namespace UnityEngine
 			return c;
 		}
 
+		// By the name of a method of this behaviour that returns an IEnumerator.
+		public Coroutine StartCoroutine(string methodName)
+		{
+			var m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			return StartCoroutine((IEnumerator)m.Invoke(this, null));
+		}
+
 		public void StopCoroutine(string methodName)
 		{
 			Engine.StopCoroutines(this, methodName);

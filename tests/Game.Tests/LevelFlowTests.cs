@@ -192,10 +192,10 @@ namespace Game.Tests
 			Play.Click("GameManager.OnMissionFailedClose");
 			Play.WaitFor("Level Map");
 
-			// Level 22's inferno spreads to its loss count of 30 cells (seed 1 set once the menu
+			// Level 22's inferno spreads to its loss count of 30 cells (seed 7 set once the menu
 			// runs: this board's spread needs it).
 			Play.Start(prefs);
-			Random.InitState(1);
+			Random.InitState(7);
 			Play.OpenFromMap(22);
 			Play.PlayOut();
 			Assert.Equal(GameManager.GameModes.MissionFailed, GM.GameMode);
@@ -234,6 +234,7 @@ namespace Game.Tests
 			Play.Click("SettingsWindow.OnSoundClick");
 			Assert.Equal(100, SoundManager.current.SoundVolume);
 			Play.Click("PauseMenu.Retry");
+			Host.Game.Escape(); // while the gates close: the restart goes on
 			Play.Wait(3);
 			Assert.Equal(GameManager.GameModes.Init, GM.GameMode);
 			Assert.Equal(35, Header.GetMovesLeft());

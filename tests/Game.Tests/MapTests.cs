@@ -77,7 +77,7 @@ namespace Game.Tests
 		}
 
 		// Job 16: a spin earned on the timer turns the wheel only after a watched video; the wheel
-		// shown again starts from rest.
+		// shown again starts from rest; its top gives any of its boosters.
 		[Fact]
 		public void MysteryWheelSpinsAfterAWatchedVideo()
 		{
@@ -113,6 +113,16 @@ namespace Game.Tests
 			Play.Wait(3);
 			Assert.True(wheel.gameObject.activeSelf);
 			Assert.True(wheel.WheelRect.rotation == Quaternion.identity);
+
+			// The top of the wheel draws any of the three boosters; this seed stops it there and
+			// draws the last.
+			MyAdRotator.StandInLoadVideo();
+			Play.Wait(1);
+			int last = ScoreManager.instance().GetBoosterCount(2);
+			Random.InitState(130);
+			Play.Click("SpinningWheel.Spin");
+			Play.Wait(20);
+			Assert.Equal(last + 1, ScoreManager.instance().GetBoosterCount(2));
 			Play.NoErrors();
 		}
 

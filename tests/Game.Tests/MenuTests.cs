@@ -42,6 +42,7 @@ namespace Game.Tests
 			Play.WaitFor("Chapters");
 			Play.Wait(1);
 			Play.Click("Chapters.OnChapterSelect", "1");
+			Play.Click("Chapters.OnBonusLevelSelect"); // refused while the chapter slides out
 			Play.WaitFor("Level Map");
 			Assert.Equal(1, LevelFactory.CurrentChapter);
 			Play.Wait(2);
