@@ -347,7 +347,7 @@ public class GameManager : MonoBehaviour {
 			
 			// The slide starts at velocity -15 and accelerates by 9.8 times half the larger board
 			// side each second. Larger boards therefore slide faster.
-			slideVelocity += slideGravity * Time.deltaTime * ((float)max / 2f);
+			slideVelocity += slideGravity * Time.deltaTime * (max / 2f);
 			// The clamp keeps the board moving toward its target even while the initial negative
 			// velocity would push it back.
 			slideVelocity.x = Mathf.Clamp (slideVelocity.x, 0.2f, 50f);
@@ -371,7 +371,7 @@ public class GameManager : MonoBehaviour {
 
 			// The slide-out accelerates twice as fast and stops once the camera is max + 4 units
 			// past its resting x, which puts the board off screen.
-			slideVelocity += slideGravity * Time.deltaTime * ((float)max / 2f) * 2f;
+			slideVelocity += slideGravity * Time.deltaTime * (max / 2f) * 2f;
 
 			if (GameCamera.transform.position.x < cameraLocation.x + max + 4f) {
 				Vector3 pos = GameCamera.transform.position + slideVelocity * Time.deltaTime;
@@ -423,7 +423,7 @@ public class GameManager : MonoBehaviour {
 			if (hintDelay <= 0f) {
 
 				if (testMode) {
-					hintDelay = 0.3f;
+					hintDelay = testModeHintDelay;
 				} else {
 					hintDelay = 10f;
 				}
@@ -432,7 +432,7 @@ public class GameManager : MonoBehaviour {
 			}
 		} else {
 			if (testMode) {
-				hintDelay = 0.3f;
+				hintDelay = testModeHintDelay;
 			} else {
 				hintDelay = 10f;
 			}
@@ -1130,9 +1130,7 @@ public class GameManager : MonoBehaviour {
 					if (itemCode >= 80 && itemCode < 90) {
 						if (itemCode % 2 == 0) {
 
-							string prefabName = "Torch";
-
-							GameObject gameObj = Instantiate(ResourceManager.current.LoadGameObject("Blocks/" + prefabName), new Vector3 (j, i, 0), Quaternion.identity);
+							GameObject gameObj = Instantiate(ResourceManager.current.LoadGameObject("Blocks/Torch"), new Vector3 (j, i, 0), Quaternion.identity);
 							Torch torch = gameObj.GetComponent<Torch> ();
 							torch.Code = itemCode;
 							torch.SetLocation (j, i);
@@ -1345,22 +1343,22 @@ public class GameManager : MonoBehaviour {
 					// Excludes any colour that would line up with two equal jewels directly below
 					// or directly left, so a fresh fill never starts with a ready-made
 					// three-in-a-row.
-					String p1 = string.Empty;
-					String p2 = string.Empty;
+					String belowColor = string.Empty;
+					String leftColor = string.Empty;
 					
 					Jewel jewel1V1 = PoolManager.current.GetJewelAtCoordination(j, i - 1);
 					Jewel jewel2V1 = PoolManager.current.GetJewelAtCoordination(j, i - 2);
 					if(jewel1V1 && jewel2V1 && jewel1V1.MyGameObject.tag == jewel2V1.MyGameObject.tag){
-						p1 = jewel1V1.MyGameObject.tag;
+						belowColor = jewel1V1.MyGameObject.tag;
 					}
 
 					Jewel jewel1H1 = PoolManager.current.GetJewelAtCoordination(j - 1, i);
 					Jewel jewel2H1 = PoolManager.current.GetJewelAtCoordination(j - 2, i);
 					if(jewel1H1 && jewel2H1 && jewel1H1.MyGameObject.tag == jewel2H1.MyGameObject.tag){
-						p2 = jewel1H1.MyGameObject.tag;
+						leftColor = jewel1H1.MyGameObject.tag;
 					}
 
-					string[] exclude = {p1, p2};
+					string[] exclude = {belowColor, leftColor};
 
 					String ranColor = PoolManager.current.GetRandomColor(exclude, level.JewelTypes);
 					
@@ -1417,10 +1415,10 @@ public class GameManager : MonoBehaviour {
 
 					// Codes 6 and 7 keep the chain codes 10 and 11 in the map after the bomb is
 					// placed; code 5 leaves a plain cell.
-					if (itemCode == 5 || itemCode == 6 || itemCode == 7) {
+					if (itemCode == JEWEL_TYPES.BOMB || itemCode == 6 || itemCode == 7) {
 						jewel = PoolManager.current.GetPooledBomb();
 						jewel.color = jewel.tag = ranColor;
-						if(itemCode == 5)
+						if(itemCode == JEWEL_TYPES.BOMB)
 							level.setLevelMapCodeAtLocation(1, j, i);
 						else if (itemCode == 6)
 							level.setLevelMapCodeAtLocation(10, j, i);
@@ -2637,8 +2635,8 @@ public class GameManager : MonoBehaviour {
 				ShopManager.current.InitUnibill ();
 				// Uses real time, which ignores timeScale, and waits at most 10 seconds for the
 				// store to initialise.
-				float delta = Time.realtimeSinceStartup;
-				while (!ShopManager.current.IsUnibillReady && Time.realtimeSinceStartup - delta < 10f && !ShopManager.current.UnibillError) {
+				float startTime = Time.realtimeSinceStartup;
+				while (!ShopManager.current.IsUnibillReady && Time.realtimeSinceStartup - startTime < 10f && !ShopManager.current.UnibillError) {
 					yield return null;
 				}
 			}
@@ -3109,13 +3107,13 @@ public class GameManager : MonoBehaviour {
 
 		SoundManager.current.PlayClickSound ();
 
-		int len = 0;
+		int movesLeft = 0;
 
 		if (GameManager.current.getLevel ().MaxMoves > 0) {
-			len = GameBoardHeader.current.GetMovesLeft ();
+			movesLeft = GameBoardHeader.current.GetMovesLeft ();
 		}
 
-		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, len, 0, "moves");
+		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, movesLeft, 0, "moves");
 
 		StartCoroutine (_Retry (HeaderRect, OutOfMovesRect));
 	}
@@ -3248,13 +3246,13 @@ public class GameManager : MonoBehaviour {
 
 		SoundManager.current.PlayClickSound ();
 
-		int len = 0;
+		int movesLeft = 0;
 
 		if (GameManager.current.getLevel ().MaxMoves > 0) {
-			len = GameBoardHeader.current.GetMovesLeft ();
+			movesLeft = GameBoardHeader.current.GetMovesLeft ();
 		}
 
-		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, len, 0, "failed");
+		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, movesLeft, 0, "failed");
 
 		StartCoroutine (_GoBackToMenu(HeaderRect, MissionFailedRect, true));
 	}
@@ -3265,13 +3263,13 @@ public class GameManager : MonoBehaviour {
 
 		SoundManager.current.PlayClickSound ();
 
-		int len = 0;
+		int movesLeft = 0;
 
 		if (GameManager.current.getLevel ().MaxMoves > 0) {
-			len = GameBoardHeader.current.GetMovesLeft ();
+			movesLeft = GameBoardHeader.current.GetMovesLeft ();
 		}
 
-		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, len, 0, "failed");
+		ScoreManager.instance().OnMissionFailed (GameManager.current.getLevel().LevelNumber, 0, 0, movesLeft, 0, "failed");
 
 		StartCoroutine (_Retry (HeaderRect, MissionFailedRect));
 	}
