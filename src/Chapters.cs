@@ -68,7 +68,7 @@ public class Chapters : MonoBehaviour {
 			int _lastUnlockedLevel = ScoreManager.instance().GetLastUnlockedLevel();
 			// Integer division by 80 gives the page, so levels 1 to 80 map to page 0 and level 81
 			// to page 1.
-			currentPage = Mathf.FloorToInt((_lastUnlockedLevel-1)/80);
+			currentPage = Mathf.FloorToInt((_lastUnlockedLevel-1)/LevelFactory.LevelsPerChapter);
 		}
 
 		// The clamp allows currentPage to equal pages, one step past the last cover index.
@@ -175,7 +175,7 @@ public class Chapters : MonoBehaviour {
 		float velocity = 50f;
 		float bounce = 2f;
 		// Real time is used so the slide still runs when Time.timeScale is zero.
-		float delta = Time.realtimeSinceStartup;
+		float lastTime = Time.realtimeSinceStartup;
 		
 		SoundManager.current.PlayBoardMoveSound();
 		
@@ -183,8 +183,8 @@ public class Chapters : MonoBehaviour {
 			int _xpos = (currentPage)*-850;
 			// The loop keeps going while bounces remain, even after the target is reached.
 			while (ChaptersListRect.anchoredPosition.x > _xpos || bounce > 0) {
-				velocity += gravity*(Time.realtimeSinceStartup - delta);
-				delta = Time.realtimeSinceStartup;
+				velocity += gravity*(Time.realtimeSinceStartup - lastTime);
+				lastTime = Time.realtimeSinceStartup;
 
 				Vector2 _pos = ChaptersListRect.anchoredPosition;
 				_pos.x -= velocity;
@@ -201,8 +201,8 @@ public class Chapters : MonoBehaviour {
 		} else {
 			int _xpos = (currentPage)*-850;
 			while (ChaptersListRect.anchoredPosition.x < _xpos || bounce > 0) {
-				velocity += gravity*(Time.realtimeSinceStartup - delta);
-				delta = Time.realtimeSinceStartup;
+				velocity += gravity*(Time.realtimeSinceStartup - lastTime);
+				lastTime = Time.realtimeSinceStartup;
 				
 				Vector2 _pos = ChaptersListRect.anchoredPosition;
 				_pos.x += velocity;
