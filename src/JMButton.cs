@@ -29,8 +29,8 @@ public class JMButton : MonoBehaviour {
 			frameNo += PulseSpeed;
 			// frameNo wraps every 60, so the sine phase runs over 0–3 radians. It pulses between
 			// about 0 and +1/PulseScale, so 0–0.1 at the default of 10.
-			float _check = Mathf.Sin((frameNo % 60f) / 20f);
-			transform.localScale = new Vector3(defaultSize.x + (_check / PulseScale), defaultSize.y + (_check / PulseScale), defaultSize.z);
+			float sine = Mathf.Sin((frameNo % 60f) / 20f);
+			transform.localScale = new Vector3(defaultSize.x + (sine / PulseScale), defaultSize.y + (sine / PulseScale), defaultSize.z);
 		}
 	}
 
