@@ -58,28 +58,28 @@ public class Shop : MonoBehaviour
 			string _currencyCode = ShopManager.current.GetLocalizedCurrency(_storeItemCode);
 
 			// Unlisted currencies fall back to the base dollar price rather than the store price.
-			string _currencySymbol = "$" + _price;
+			string _priceText = "$" + _price;
 
 			switch (_currencyCode)
 			{
 			case "USD":
-				_currencySymbol = "$" + _storePrice;
+				_priceText = "$" + _storePrice;
 				break;
 				
 			case "GBP":
-				_currencySymbol = "£" + _storePrice;
+				_priceText = "£" + _storePrice;
 				break;
 				
 			case "JPY":
-				_currencySymbol = "¥" + _storePrice;
+				_priceText = "¥" + _storePrice;
 				break;
 				
 			case "INR":
-				_currencySymbol = "₹" + _storePrice;
+				_priceText = "₹" + _storePrice;
 				break;
 			}
 
-			CoinPrices[i].text = _currencySymbol;
+			CoinPrices[i].text = _priceText;
 		}
 	}
 
