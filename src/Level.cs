@@ -342,9 +342,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 90 && getLevelMapItemAtLocation(colIndex, rowIndex) < 100 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    if (!s.IsResolved())
+                    if (!puzzle.IsResolved())
                     {
                         return false;
                     }
@@ -363,9 +363,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 190 && getLevelMapItemAtLocation(colIndex, rowIndex) < 200 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    if (!s.IsResolved())
+                    if (!puzzle.IsResolved())
                     {
                         return false;
                     }
@@ -384,9 +384,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 290 && getLevelMapItemAtLocation(colIndex, rowIndex) < 300 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    if (!s.IsResolved())
+                    if (!puzzle.IsResolved())
                     {
                         return false;
                     }
@@ -405,9 +405,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 390 && getLevelMapItemAtLocation(colIndex, rowIndex) < 400 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    if (!s.IsResolved())
+                    if (!puzzle.IsResolved())
                     {
                         return false;
                     }
@@ -426,9 +426,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 90 && getLevelMapItemAtLocation(colIndex, rowIndex) < 100 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    s.Reveal();
+                    puzzle.Reveal();
                 }
             }
         }
@@ -442,9 +442,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 190 && getLevelMapItemAtLocation(colIndex, rowIndex) < 200 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    s.Reveal();
+                    puzzle.Reveal();
                 }
             }
         }
@@ -458,9 +458,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 290 && getLevelMapItemAtLocation(colIndex, rowIndex) < 300 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    s.Reveal();
+                    puzzle.Reveal();
                 }
             }
         }
@@ -474,9 +474,9 @@ public class Level
             {
                 if (getLevelMapItemAtLocation(colIndex, rowIndex) >= 390 && getLevelMapItemAtLocation(colIndex, rowIndex) < 400 && GetBlockAtLocation(colIndex, rowIndex) != null)
                 {
-                    Puzzle s = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
+                    Puzzle puzzle = (Puzzle)GetBlockAtLocation(colIndex, rowIndex);
 
-                    s.Reveal();
+                    puzzle.Reveal();
                 }
             }
         }
@@ -1316,7 +1316,7 @@ public class Level
                 if (crossNeighbor.jewels[i].PowerUp == 2 && !crossNeighbor.jewels[i].IsLocked())
                 {
                     match.jewels[0] = jewel;
-                    match.jewels[1] = (Jewel)crossNeighbor.jewels[i];
+                    match.jewels[1] = crossNeighbor.jewels[i];
                     match.length = 2;
                     if (checkPossibleMove(match))
                     {
@@ -1330,7 +1330,7 @@ public class Level
                 if (crossNeighbor.jewels[i].PowerUp == 1 && !crossNeighbor.jewels[i].IsLocked())
                 {
                     match.jewels[0] = jewel;
-                    match.jewels[1] = (Jewel)crossNeighbor.jewels[i];
+                    match.jewels[1] = crossNeighbor.jewels[i];
                     match.length = 2;
                     if (checkPossibleMove(match))
                     {
@@ -1348,7 +1348,7 @@ public class Level
                 if (crossNeighbor.jewels[i].PowerUp == 1 && !crossNeighbor.jewels[i].IsLocked())
                 {
                     match.jewels[0] = jewel;
-                    match.jewels[1] = (Jewel)crossNeighbor.jewels[i];
+                    match.jewels[1] = crossNeighbor.jewels[i];
                     match.length = 2;
                     if (checkPossibleMove(match))
                     {
@@ -1362,7 +1362,7 @@ public class Level
                 if (crossNeighbor.jewels[i].PowerUp == 2 && !crossNeighbor.jewels[i].IsLocked())
                 {
                     match.jewels[0] = jewel;
-                    match.jewels[1] = (Jewel)crossNeighbor.jewels[i];
+                    match.jewels[1] = crossNeighbor.jewels[i];
                     match.length = 2;
                     if (checkPossibleMove(match))
                     {
@@ -1547,14 +1547,14 @@ public class Level
             currentMatch.length = 0;
             for (int c = Columns - 1; c >= 0; c--)
             {
-                bool jewelExists = false;
+                bool matchable = false;
                 Jewel jewel = PoolManager.current.GetJewelAtCoordination(c, r);
                 if (jewel != null && jewel.color != "orb" && !jewel.IsDestroyed && !jewel.IsFruit && !jewel.IsAcorn && !jewel.IsDirt)
                 {
-                    jewelExists = true;
+                    matchable = true;
                 }
 
-                if (jewelExists)
+                if (matchable)
                 {
                     // A new run takes its colour from the first matchable jewel after a gap.
                     // colorToMatch is empty only right after a reset.
@@ -1616,15 +1616,15 @@ public class Level
             currentMatch.length = 0;
             for (int r = 0; r < Rows; r++)
             {
-                bool jewelExists = false;
+                bool matchable = false;
                 Jewel jewel = PoolManager.current.GetJewelAtCoordination(c, r);
 
                 if (jewel != null && jewel.color != "orb" && !jewel.IsDestroyed && !jewel.IsFruit && !jewel.IsAcorn && !jewel.IsDirt)
                 {
-                    jewelExists = true;
+                    matchable = true;
                 }
 
-                if (jewelExists)
+                if (matchable)
                 {
                     if (colorToMatch == string.Empty)
                     {
@@ -1684,10 +1684,10 @@ public class Level
     /// </summary>
     public Match FindBestMatch(string startId, string targetId)
     {
-        MatchList horizontalMatchList = FindAllMatches();
+        MatchList matchList = FindAllMatches();
         Match bestMatch = new Match();
         bestMatch.length = 0;
-        if (horizontalMatchList.length == 0)
+        if (matchList.length == 0)
         {
             return (bestMatch);
         }
@@ -1695,22 +1695,22 @@ public class Level
         // Bubble sort by run length, longest first, so matches[0] is the longest run. On equal
         // lengths the order from FindAllMatches is kept, so rows (scanned bottom-up, right to
         // left) come before columns.
-        for (int i = 0; i < horizontalMatchList.length; i++)
+        for (int i = 0; i < matchList.length; i++)
         {
-            for (int j = 0; j < horizontalMatchList.length - 1; j++)
+            for (int j = 0; j < matchList.length - 1; j++)
             {
-                if (horizontalMatchList.matches[j].length < horizontalMatchList.matches[j + 1].length)
+                if (matchList.matches[j].length < matchList.matches[j + 1].length)
                 {
-                    Match tempMatch = horizontalMatchList.matches[j];
-                    horizontalMatchList.matches[j] = horizontalMatchList.matches[j + 1];
-                    horizontalMatchList.matches[j + 1] = tempMatch;
+                    Match tempMatch = matchList.matches[j];
+                    matchList.matches[j] = matchList.matches[j + 1];
+                    matchList.matches[j + 1] = tempMatch;
                 }
             }
         }
 
         // This is the Match stored in the list, not a copy, so the power-up fields and any jewels
         // added below are written into that list entry.
-        bestMatch = horizontalMatchList.matches[0];
+        bestMatch = matchList.matches[0];
         bestMatch.powerUpId = string.Empty;
         bestMatch.powerUp = 0;
 
@@ -1721,14 +1721,14 @@ public class Level
             // after its first pass, so it acts as "if the run is not empty". Every run that shares
             // a jewel adds its jewels and overwrites powerUpId, so the last crossing run decides
             // it.
-            for (int i = 1; i < horizontalMatchList.length; i++)
+            for (int i = 1; i < matchList.length; i++)
             {
-                for (int j = 0; j < horizontalMatchList.matches[i].length; j++)
+                for (int j = 0; j < matchList.matches[i].length; j++)
                 {
                     // AddCrossMatch writes into bestMatch.jewels, which holds 20 slots from
                     // FindAllMatches. A run of four crossed by several long runs can go past that
                     // and throw.
-                    bestMatch = AddCrossMatch(bestMatch, horizontalMatchList.matches[i]);
+                    bestMatch = AddCrossMatch(bestMatch, matchList.matches[i]);
                     break;
                 }
             }
