@@ -443,9 +443,9 @@ public class Dialogue : MonoBehaviour
 	{
 		// The spawned skeleton gets no component lookup; it is only shown, and all animation calls
 		// go to the captain.
-		GameObject explorerObj = Instantiate(Resources.Load("LevelMap/Skeleton")) as GameObject;
-		explorerObj.transform.parent = transform;
-		explorerObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
+		GameObject skeletonObj = Instantiate(Resources.Load("LevelMap/Skeleton")) as GameObject;
+		skeletonObj.transform.parent = transform;
+		skeletonObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
 
 		GameObject pirateInstance = Instantiate(CaptainPrefab);
 		pirateInstance.transform.parent = transform;
@@ -478,9 +478,9 @@ public class Dialogue : MonoBehaviour
 
 	IEnumerator PlaySimonDialogue()
 	{
-		GameObject explorerObj = Instantiate(Resources.Load("LevelMap/Simon")) as GameObject;
-		explorerObj.transform.parent = transform;
-		explorerObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
+		GameObject simonObj = Instantiate(Resources.Load("LevelMap/Simon")) as GameObject;
+		simonObj.transform.parent = transform;
+		simonObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
 
 		GameObject pirateInstance = Instantiate(CaptainPrefab);
 		pirateInstance.transform.parent = transform;
@@ -490,14 +490,14 @@ public class Dialogue : MonoBehaviour
 		Captain captain = pirateInstance.GetComponent<Captain>();
 		// The Simon and Wizard prefabs are read through ExplorerHead, so each must carry that
 		// component for Mumble to work.
-		ExplorerHead explorer = explorerObj.GetComponent<ExplorerHead>();
+		ExplorerHead simon = simonObj.GetComponent<ExplorerHead>();
 
 		yield return new WaitForSeconds(0.5f);
 		SetText("Scurvy Simon!\r\n\r\nWe meet again…");
 		captain.Mumble(0);
 		yield return new WaitForSeconds(2.9f);
 		SetText("Stay back Le Match,\r\n\r\nI got here first!");
-		explorer.Mumble(2);
+		simon.Mumble(2);
 		yield return new WaitForSeconds(4.2f);
 		SetText("Move it, Simon\r\n\r\nI need to pull\r\nthat lever.");
 		captain.Angry();
@@ -505,7 +505,7 @@ public class Dialogue : MonoBehaviour
 		captain.Mumble(1);
 		yield return new WaitForSeconds(2.5f);
 		SetText("Then prepare to\r\ntaste steel!");
-		explorer.Mumble(4);
+		simon.Mumble(4);
 		yield return new WaitForSeconds(3.8f);
 		
 		Destroy(gameObject);
@@ -514,9 +514,9 @@ public class Dialogue : MonoBehaviour
 
 	IEnumerator PlayWizardDialogue()
 	{
-		GameObject explorerObj = Instantiate(Resources.Load("LevelMap/Wizard")) as GameObject;
-		explorerObj.transform.parent = transform;
-		explorerObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
+		GameObject wizardObj = Instantiate(Resources.Load("LevelMap/Wizard")) as GameObject;
+		wizardObj.transform.parent = transform;
+		wizardObj.transform.localPosition = new Vector3(1.87f, 1.46f, 0);
 
 		GameObject pirateInstance = Instantiate(CaptainPrefab);
 		pirateInstance.transform.parent = transform;
@@ -524,20 +524,20 @@ public class Dialogue : MonoBehaviour
 		pirateInstance.transform.localScale = new Vector3(0.8f, 0.8f, 1);
 
 		Captain captain = pirateInstance.GetComponent<Captain>();
-		ExplorerHead explorer = explorerObj.GetComponent<ExplorerHead>();
+		ExplorerHead wizard = wizardObj.GetComponent<ExplorerHead>();
 
 		yield return new WaitForSeconds(0.5f);
 		SetText("Ah, Le Match!\r\n\r\nyou’ve arrived.");
-		explorer.Mumble(0);
+		wizard.Mumble(0);
 		yield return new WaitForSeconds(3.9f);
 		SetText("You know my name?");
 		captain.Mumble(0);
 		yield return new WaitForSeconds(2.2f);
 		SetText("Yes. I also know\r\n\r\nyou seek the\r\n\r\nlegendary treasure.");
-		explorer.Mumble(1);
+		wizard.Mumble(1);
 		yield return new WaitForSeconds(3.9f);
 		SetText("Turn back while\r\n\r\nyou still can,\r\n\r\nCaptain.");
-		explorer.Mumble(2);
+		wizard.Mumble(2);
 		yield return new WaitForSeconds(4.2f);
 		SetText("Arrrr...\r\n\r\nI NEVER turn back!");
 		captain.Angry();
@@ -545,7 +545,7 @@ public class Dialogue : MonoBehaviour
 		captain.Mumble(2);
 		yield return new WaitForSeconds(2.5f);
 		SetText("Perhaps you are worthy…\r\n\r\nDare you face my test?");
-		explorer.Mumble(4);
+		wizard.Mumble(4);
 		yield return new WaitForSeconds(3.8f);
 		SetText("Arrrr...\r\n\r\nChallenge accepted!");
 		captain.Angry();
