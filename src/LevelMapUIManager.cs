@@ -108,7 +108,7 @@ public class LevelMapUIManager : MonoBehaviour
         }
 
         GameObject ShopPrefab = (GameObject)Resources.Load("Shop");
-        GameObject shopInstanceObject = Instantiate(ShopPrefab) as GameObject;
+        GameObject shopInstanceObject = Instantiate(ShopPrefab);
 
         // The margin must be set before CalculateHideMargin. Gravity, scale and start height scale
         // with the zoom, which is 5 here, so the window starts 10 units up, above the visible top
@@ -180,7 +180,7 @@ public class LevelMapUIManager : MonoBehaviour
             yield return null;
         }
 
-        GameObject spinInstanceObject = Instantiate(Resources.Load("DailySpin") as GameObject) as GameObject;
+        GameObject spinInstanceObject = Instantiate(Resources.Load("DailySpin") as GameObject);
 
         spinInstanceObject.GetComponent<DroppingWindow>().HideYPositionMargin = 14f;
         spinInstanceObject.GetComponent<DroppingWindow>().CalculateHideMargin();
