@@ -179,35 +179,35 @@ public class Bat : Ghost
 
             if(BatBomb.activeSelf)
             {
-                Jewel _j = GameManager.current.getLevel().GetJewel(column, row - 1);
-                if (_j)
+                Jewel jewelBelow = GameManager.current.getLevel().GetJewel(column, row - 1);
+                if (jewelBelow)
                 {
-                    bool _place = true;
+                    bool placeBomb = true;
 
-                    if (level.GetJewel(column, row) && level.GetJewel(column, row).tag == BatBomb.tag) { _place = false; }
-                    if (level.GetJewel(column, row - 2) && level.GetJewel(column, row - 2).tag == BatBomb.tag) { _place = false; }
-                    if (level.GetJewel(column - 1, row - 1) && level.GetJewel(column - 1, row - 1).tag == BatBomb.tag) { _place = false; }
-                    if (level.GetJewel(column + 1, row - 1) && level.GetJewel(column + 1, row - 1).tag == BatBomb.tag) { _place = false; }
-                    if(_j.tag == BatBomb.tag) { _place = true; }
-                    if (_j.tag == "orb" || _j.IsLocked() || _j.IsFruit || _j.IsDestroyed || !_j.AllowMove || _j.IsBomb)
+                    if (level.GetJewel(column, row) && level.GetJewel(column, row).tag == BatBomb.tag) { placeBomb = false; }
+                    if (level.GetJewel(column, row - 2) && level.GetJewel(column, row - 2).tag == BatBomb.tag) { placeBomb = false; }
+                    if (level.GetJewel(column - 1, row - 1) && level.GetJewel(column - 1, row - 1).tag == BatBomb.tag) { placeBomb = false; }
+                    if (level.GetJewel(column + 1, row - 1) && level.GetJewel(column + 1, row - 1).tag == BatBomb.tag) { placeBomb = false; }
+                    if(jewelBelow.tag == BatBomb.tag) { placeBomb = true; }
+                    if (jewelBelow.tag == "orb" || jewelBelow.IsLocked() || jewelBelow.IsFruit || jewelBelow.IsDestroyed || !jewelBelow.AllowMove || jewelBelow.IsBomb)
                     {
-                        _place = false;
+                        placeBomb = false;
                     }
 
-                    if (_place)
+                    if (placeBomb)
                     {
-                        Jewel _temp = PoolManager.current.GetPooledBomb();
-                        _temp.tag = _temp.color = BatBomb.tag;
+                        Jewel bomb = PoolManager.current.GetPooledBomb();
+                        bomb.tag = bomb.color = BatBomb.tag;
                         level.setLevelMapCodeAtLocation(1, column, row - 1);
-                        _temp.BombPref.SetColor(BatBomb.tag);
-                        _temp.MyGameObject.SetActive(true);
-                        _temp.BombPref.CountDown();
-                        _temp.column = column;
-                        _temp.row = row - 1;
-                        _temp.MyTransform.position = new Vector2(_j.column, _j.row);
-                        _temp.MyGameObject.SetActive(true);
-                        _temp.IsLanded = true;
-                        _j.gameObject.SetActive(false);
+                        bomb.BombPref.SetColor(BatBomb.tag);
+                        bomb.MyGameObject.SetActive(true);
+                        bomb.BombPref.CountDown();
+                        bomb.column = column;
+                        bomb.row = row - 1;
+                        bomb.MyTransform.position = new Vector2(jewelBelow.column, jewelBelow.row);
+                        bomb.MyGameObject.SetActive(true);
+                        bomb.IsLanded = true;
+                        jewelBelow.gameObject.SetActive(false);
 
                         BatBomb.SetActive(false);
 
