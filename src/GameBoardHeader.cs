@@ -433,12 +433,12 @@ public class GameBoardHeader : MonoBehaviour {
 		for (int i = 1; i <= 2; i++) {
 			for (int j = 0; j < 8; j++)
 			{
-				_t.localScale = _t.localScale + new Vector3(0.1f / (float)i, 0.1f / (float)i, 0f);
+				_t.localScale = _t.localScale + new Vector3(0.1f / i, 0.1f / i, 0f);
 				yield return null;
 			}
 			for (int j = 0; j < 8; j++)
 			{
-				_t.localScale = _t.localScale - new Vector3(0.1f / (float)i, 0.1f / (float)i, 0f);
+				_t.localScale = _t.localScale - new Vector3(0.1f / i, 0.1f / i, 0f);
 				yield return null;
 			}
 		}
@@ -596,11 +596,11 @@ public class GameBoardHeader : MonoBehaviour {
 			}
 		}
 		// Any name not listed maps to spell 0, which is Inferno.
-		int _num = 0;
-		if(_spell == "Vines") {_num = 1;}
-		if(_spell == "Whirlpool") {_num = 2;}
-		if(_spell == "Storm") {_num = 3;}
-		if (! IsSpellUnlocked(_num)) {
+		int _spellIndex = 0;
+		if(_spell == "Vines") {_spellIndex = 1;}
+		if(_spell == "Whirlpool") {_spellIndex = 2;}
+		if(_spell == "Storm") {_spellIndex = 3;}
+		if (! IsSpellUnlocked(_spellIndex)) {
 			return;
 		}
 
