@@ -71,10 +71,10 @@ public class SoundManager : MonoBehaviour{
         get {
             if (!_current)
             {
-                GameObject tt = GameObject.Instantiate(Resources.Load("SoundManager") as GameObject);
-                _current = tt.GetComponent<SoundManager>();
+                GameObject soundManagerObject = GameObject.Instantiate(Resources.Load("SoundManager") as GameObject);
+                _current = soundManagerObject.GetComponent<SoundManager>();
                 _current.init();
-                DontDestroyOnLoad(tt);                
+                DontDestroyOnLoad(soundManagerObject);                
             }
             return _current;
         }
@@ -95,17 +95,17 @@ public class SoundManager : MonoBehaviour{
     {
         // The component order sets each source's role: 0–4 are the dedicated sounds and 5–8 are
         // general channels.
-        TockSound = GetComponents<AudioSource>() [0] as AudioSource;
-        JewelPopSound = GetComponents<AudioSource>() [1] as AudioSource;
-        WheelRotateSound = GetComponents<AudioSource>() [2] as AudioSource;
-        BombWarningSound = GetComponents<AudioSource>() [3] as AudioSource;
-        ScoreCountingSound = GetComponents<AudioSource>() [4] as AudioSource;
-        audioSource = GetComponents<AudioSource>()[5] as AudioSource;
-        audioSource2 = GetComponents<AudioSource>()[6] as AudioSource;
+        TockSound = GetComponents<AudioSource>() [0];
+        JewelPopSound = GetComponents<AudioSource>() [1];
+        WheelRotateSound = GetComponents<AudioSource>() [2];
+        BombWarningSound = GetComponents<AudioSource>() [3];
+        ScoreCountingSound = GetComponents<AudioSource>() [4];
+        audioSource = GetComponents<AudioSource>()[5];
+        audioSource2 = GetComponents<AudioSource>()[6];
         // Both audioSource2 and audioSource3 take index 6, so they share one AudioSource.
-        audioSource3 = GetComponents<AudioSource>()[6] as AudioSource;
-        audioSource4 = GetComponents<AudioSource>()[7] as AudioSource;
-        audioSource5 = GetComponents<AudioSource>()[8] as AudioSource;
+        audioSource3 = GetComponents<AudioSource>()[6];
+        audioSource4 = GetComponents<AudioSource>()[7];
+        audioSource5 = GetComponents<AudioSource>()[8];
         // Volumes are applied only after all sources are assigned, because SetSoundVolume writes
         // to every one of them.
         SetSoundVolume(PlayerPrefs.GetInt("Sound-Volume", 100));
