@@ -65,7 +65,7 @@ public class Crate : MonoBehaviour, Block
 	/// </summary>
 	public void AddChain()
 	{
-        GameObject newChain = Instantiate(ChainPrefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject newChain = Instantiate(ChainPrefab, transform.position, Quaternion.identity);
         newChain.transform.parent = transform;
         Child = newChain;
 
@@ -84,7 +84,7 @@ public class Crate : MonoBehaviour, Block
 
 	public void AddChainLock()
 	{
-        GameObject newChainLock = Instantiate(ChainLockPrefab, transform.position, Quaternion.identity) as GameObject;
+        GameObject newChainLock = Instantiate(ChainLockPrefab, transform.position, Quaternion.identity);
         newChainLock.transform.parent = transform;
         Child = newChainLock;
 
@@ -151,11 +151,11 @@ public class Crate : MonoBehaviour, Block
 
                 if (AddDust)
                 {
-                    GameObject ding = PoolManager.current.GetPooledDustEffect();
-                    if (ding)
+                    GameObject dustEffect = PoolManager.current.GetPooledDustEffect();
+                    if (dustEffect)
                     {
-                        ding.transform.position = myTransform.position;
-                        ding.SetActive(true);
+                        dustEffect.transform.position = myTransform.position;
+                        dustEffect.SetActive(true);
                     }
                 }
 
@@ -168,11 +168,11 @@ public class Crate : MonoBehaviour, Block
             {
                 if (AddDust)
                 {
-                    GameObject ding = PoolManager.current.GetPooledDustEffect();
-                    if (ding)
+                    GameObject dustEffect = PoolManager.current.GetPooledDustEffect();
+                    if (dustEffect)
                     {
-                        ding.transform.position = myTransform.position;
-                        ding.SetActive(true);
+                        dustEffect.transform.position = myTransform.position;
+                        dustEffect.SetActive(true);
                     }
                 }
 
