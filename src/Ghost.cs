@@ -19,7 +19,7 @@ public class Ghost : MonoBehaviour
     public Vector2 GetDestination()
     {
         Jewel[] _availableCells = new Jewel[100];
-        int _cells = 0;
+        int _availableCount = 0;
 
         for (int i = 1; i < GameManager.current.getLevel().Columns - 1; i++)
         {
@@ -28,15 +28,15 @@ public class Ghost : MonoBehaviour
                 Jewel _j = GameManager.current.getLevel().GetJewel(i, k);
                 if (_j && !GameManager.current.getLevel().IsCellLocked(i, k) && column != i && row != k && !GameManager.current.getLevel().GetGhostAtLocation(i, k))
                 {
-                    _availableCells[_cells] = _j;
-                    _cells++;
+                    _availableCells[_availableCount] = _j;
+                    _availableCount++;
                 }
             }
         }
 
-        if (_cells > 0)
+        if (_availableCount > 0)
         {
-            Jewel _j = _availableCells[Random.Range(0, _cells)];
+            Jewel _j = _availableCells[Random.Range(0, _availableCount)];
             return new Vector2(_j.column, _j.row);
         }
         return new Vector2(-1, -1);
