@@ -166,29 +166,29 @@ public class Bug : Ghost {
 			
 			// Speed scales by distance, so both axes arrive together in about 1 / moveSpeed
 			// seconds.
-			float xMoveSize=Mathf.Abs(transform.position.x-(float)column);
-			float yMoveSize=Mathf.Abs(transform.position.y-(float)row);
+			float xMoveSize=Mathf.Abs(transform.position.x-column);
+			float yMoveSize=Mathf.Abs(transform.position.y-row);
 			
-			while (transform.position.x!=(float)column || transform.position.y!=(float)row) {
+			while (transform.position.x!=column || transform.position.y!=row) {
 				Vector3 newPosition=new Vector3(transform.position.x,transform.position.y,0.5f);
-				if (transform.position.x<(float)column) {
+				if (transform.position.x<column) {
 					newPosition.x+=(moveSpeed*Time.deltaTime)*xMoveSize;
 					// Clamping to the target cell lets the exact float comparison in the loop end.
-					if (newPosition.x>(float)column) newPosition.x=(float)column;
+					if (newPosition.x>column) newPosition.x=column;
 				}
-				else if (transform.position.x>(float)column) {
+				else if (transform.position.x>column) {
 					newPosition.x-=(moveSpeed*Time.deltaTime)*xMoveSize;
-					if (newPosition.x<(float)column) newPosition.x=(float)column;
+					if (newPosition.x<column) newPosition.x=column;
 				}
 				
-				if (transform.position.y<(float)row) {
+				if (transform.position.y<row) {
 					newPosition.y+=(moveSpeed*Time.deltaTime)*yMoveSize;
 					
-					if (newPosition.y>(float)row) newPosition.y=(float)row;
+					if (newPosition.y>row) newPosition.y=row;
 				}
-				else if (transform.position.y>(float)row) {
+				else if (transform.position.y>row) {
 					newPosition.y-=(moveSpeed*Time.deltaTime)*yMoveSize;
-					if (newPosition.y<(float)row) newPosition.y=(float)row;
+					if (newPosition.y<row) newPosition.y=row;
 				}
 				transform.position=newPosition;
 				
