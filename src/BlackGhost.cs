@@ -187,7 +187,7 @@ public class BlackGhost : Ghost
             FirstHits[1].gameObject.SetActive(true);
             for (int i = 1; i < 2; i++)
             {
-                GameObject pEffect = Instantiate(GhostHitEffect, SecondHits[i].transform.position, Quaternion.identity) as GameObject;
+                GameObject pEffect = Instantiate(GhostHitEffect, SecondHits[i].transform.position, Quaternion.identity);
 
                 pEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
                 foreach (Transform child in pEffect.transform)
@@ -206,7 +206,7 @@ public class BlackGhost : Ghost
         else if (HitPoints == 2)
         {
             FirstHits[0].gameObject.SetActive(true);
-            GameObject pEffect = Instantiate(GhostHitEffect, FirstHits[0].transform.position, Quaternion.identity) as GameObject;
+            GameObject pEffect = Instantiate(GhostHitEffect, FirstHits[0].transform.position, Quaternion.identity);
 
             pEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
             foreach (Transform child in pEffect.transform)
@@ -217,7 +217,7 @@ public class BlackGhost : Ghost
 
             for (int i = 0; i < 1; i++)
             {
-                pEffect = Instantiate(GhostHitEffect, SecondHits[i].transform.position, Quaternion.identity) as GameObject;
+                pEffect = Instantiate(GhostHitEffect, SecondHits[i].transform.position, Quaternion.identity);
 
                 pEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
                 foreach (Transform child in pEffect.transform)
@@ -311,7 +311,7 @@ public class BlackGhost : Ghost
             Explosion.transform.parent = null;
             Explosion.SetActive(true);
 
-            GameObject lightningEffect = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject lightningEffect = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
             lightningEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
             foreach (Transform child in lightningEffect.transform)
             {
