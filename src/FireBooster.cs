@@ -23,7 +23,7 @@ public class FireBooster : MonoBehaviour {
         
         // The last of the 60 steps lands exactly on destination.
         for (int i = 1; i <= 60; i++) {
-            myTransform.position = Vector3.Lerp(_start, destination, ((float)i / 60f));
+            myTransform.position = Vector3.Lerp(_start, destination, (i / 60f));
             yield return null;
         }
         // Waits two seconds after the last step, then hides itself so the object can be enabled
