@@ -393,7 +393,7 @@ public class SpinningWheel : MonoBehaviour
 		// Snaps to the segment centre over 60 frames.
 		for (int i = 0; i < 60; i ++)
 		{
-			WheelRect.transform.rotation = Quaternion.Lerp(start, end, (float)i/60.0f);
+			WheelRect.transform.rotation = Quaternion.Lerp(start, end, i/60.0f);
 			yield return null;
 		}
 
@@ -432,7 +432,7 @@ public class SpinningWheel : MonoBehaviour
 			for (int i = 0; i < _prizeCount; i ++)
 			{
 				//Spawn coin
-				GameObject _coin = Instantiate(PrizeCoinPrefab) as GameObject;
+				GameObject _coin = Instantiate(PrizeCoinPrefab);
 				_coin.transform.SetParent(transform);
 				RectTransform _rect = _coin.GetComponent<RectTransform>();
 				_rect.anchoredPosition = _coinSpawnPoint.anchoredPosition;
@@ -483,7 +483,7 @@ public class SpinningWheel : MonoBehaviour
 		int i = 0;
 		while (i <= 20)
 		{
-			_coinRect.position = Vector3.Lerp(_start, _coinDestination.position, (float)i/20.0f);
+			_coinRect.position = Vector3.Lerp(_start, _coinDestination.position, i/20.0f);
 			yield return null;
 			
 			i ++;
