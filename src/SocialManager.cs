@@ -430,13 +430,13 @@ public class SocialManager : MonoBehaviour
         string meQueryString = "/me?fields=id,name,first_name,gender,locale,friends.limit(20).fields(first_name,id,installed)";
         FB.API(meQueryString, HttpMethod.GET, result =>
         {
-            if (((IResult)result).Error == null)
+            if (result.Error == null)
             {
-                if (((IResult)result).RawResult!=string.Empty)
+                if (result.RawResult!=string.Empty)
                 {
 
 
-                    Dictionary<string, string> profile= JMUtil.DeserializeJSONProfile(((IResult)result).RawResult);
+                    Dictionary<string, string> profile= JMUtil.DeserializeJSONProfile(result.RawResult);
                     
                     
                     if (profile.ContainsKey("name"))
@@ -454,9 +454,9 @@ public class SocialManager : MonoBehaviour
 
                 
             }
-            else if (!string.IsNullOrEmpty(((IResult)result).Error))
+            else if (!string.IsNullOrEmpty(result.Error))
             {
-                LogError("Facebook get profile Error : "+((IResult)result).Error + " query:"+meQueryString);
+                LogError("Facebook get profile Error : "+result.Error + " query:"+meQueryString);
             }
             StartCoroutine(LoadUsersData());
         });
@@ -658,12 +658,12 @@ public class SocialManager : MonoBehaviour
         {
             if (isFriend)
             {
-                Texture2D texture2D = (Texture2D)texture as Texture2D;
+                Texture2D texture2D = (Texture2D)texture;
                 return Sprite.Create(texture2D, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100);
             }
             else
             {
-                Texture2D texture2D = (Texture2D)texture as Texture2D;
+                Texture2D texture2D = (Texture2D)texture;
                 
                 Texture2D croppedTexture=JMUtil.CalculateTexture(texture.width, texture.height, texture.width/2f, texture.width/2f, texture.height/2f, texture2D);
                 
