@@ -230,9 +230,9 @@ public class Jewel : MonoBehaviour {
 			// A map value of -2 is a cell that pieces pass through. The loop returns or breaks on
 			// its first pass, so only row - 2 is ever tested.
 			if (_level.getLevelMapItemAtLocation(column, row - 1) == -2) {
-				for (int x = row - 2; x >= 0; x--) {
-					if (GameManager.current.getLevel().IsCellEmpty(column, x)) {
-						_target.row = x;
+				for (int lowerRow = row - 2; lowerRow >= 0; lowerRow--) {
+					if (GameManager.current.getLevel().IsCellEmpty(column, lowerRow)) {
+						_target.row = lowerRow;
 						return _target;
 					} else
 						break;
@@ -829,7 +829,7 @@ public class Jewel : MonoBehaviour {
 			// The target list holds at most 100 pieces. A board with more than 100 qualifying
 			// pieces would overflow it.
 			var targetList = new Jewel[100];
-			var tmpCounter = 0;
+			var targetCount = 0;
 			// Orb on orb picks one eligible piece per row, from the left on odd rows and from the
 			// right on even rows, and turns each into a silver line.
 			if (hitColor == "orb") {
@@ -837,34 +837,34 @@ public class Jewel : MonoBehaviour {
 				
 				for(int i = GameManager.current.getLevel().Rows - 1; i >= 0; i--)
 				{
-					var column = -1;
+					var pickedColumn = -1;
 					for(int j = 0; j < GameManager.current.getLevel().Columns; j++)
 					{
 						var tmpJewel = GameManager.current.getLevel().GetJewel(j, i);
 						if (tmpJewel && !tmpJewel.IsFruit && !tmpJewel.IsDestroyed && tmpJewel.IsLanded && !tmpJewel.IsBomb && !tmpJewel.IsAcorn && !tmpJewel.IsDirt) {
-							column = j;
+							pickedColumn = j;
 							break;
 						}
 					}
 					
 					if (i % 2 == 0)
 					{
-						column = -1;
+						pickedColumn = -1;
 						for(int j = GameManager.current.getLevel().Columns - 1; j >= 0; j--)
 						{
 							var tmpJewel = GameManager.current.getLevel().GetJewel(j, i);
 							if (tmpJewel && !tmpJewel.IsFruit && !tmpJewel.IsDestroyed && tmpJewel.IsLanded && !tmpJewel.IsBomb && !tmpJewel.IsAcorn && !tmpJewel.IsDirt) {
-								column = j;
+								pickedColumn = j;
 								break;
 							}
 						}	
 					}
 					
-					if (column != -1) {
-						var tmpJewel = PoolManager.current.GetJewelAtCoordination(column, i);
+					if (pickedColumn != -1) {
+						var tmpJewel = PoolManager.current.GetJewelAtCoordination(pickedColumn, i);
 						if (tmpJewel && tmpJewel.IsLanded && !tmpJewel.IsFruit && !tmpJewel.IsDestroyed && !tmpJewel.IsBomb && !tmpJewel.IsAcorn && !tmpJewel.IsDirt) {
-							targetList[tmpCounter] = tmpJewel;
-							tmpCounter++;
+							targetList[targetCount] = tmpJewel;
+							targetCount++;
 						}
 					}
 				}
@@ -873,14 +873,14 @@ public class Jewel : MonoBehaviour {
 					for (int j = 0; j < GameManager.current.getLevel().Rows; j++) {
 						var tmpJewel = PoolManager.current.GetJewelAtCoordination(i, j);
 						if (tmpJewel && tmpJewel.IsLanded && tmpJewel.tag == hitColor) {
-							targetList[tmpCounter] = tmpJewel;
-							tmpCounter++;
+							targetList[targetCount] = tmpJewel;
+							targetCount++;
 						}
 					}
 				}
 			}
 			
-			for (int i = 0; i < tmpCounter; i++) {
+			for (int i = 0; i < targetCount; i++) {
 				if (targetList[i].IsLanded && !targetList[i].IsDestroyed) {						
 					// Works out the beam angle from this cell to each target, in degrees in 0–360.
 					// The beam's x scale is its length divided by 20.
@@ -888,16 +888,16 @@ public class Jewel : MonoBehaviour {
 					rot -= 90;
 					if (rot < 0) rot += 360;
 					
-					var color = targetList[i].tag;
-					if (color == "orb") {
-						color = "red";
+					var beamColor = targetList[i].tag;
+					if (beamColor == "orb") {
+						beamColor = "red";
 					}
 					// A delay of -1 marks an auto-pop orb, whose beams are always blue.
 					if (delay == -1.0f) {
-						color = "blue";
+						beamColor = "blue";
 					}
 					
-					var beam = PoolManager.current.GetPooledSilverExplosion(color);
+					var beam = PoolManager.current.GetPooledSilverExplosion(beamColor);
 					if (beam != null) {
 						beam.GetComponent<Animator>().speed = 2.0f;
 						beam.transform.localRotation = Quaternion.Euler(0, 0, rot);
