@@ -35,7 +35,7 @@ public class Crusty : MonoBehaviour {
 	{
 		StartCoroutine (_Sleep (delay));
 	}
-	IEnumerator _Sleep(float delay)
+	IEnumerator _Sleep(float duration)
 	{
 		Mouth.SetActive (true);
 		Bubble.SetActive (true);
@@ -53,12 +53,12 @@ public class Crusty : MonoBehaviour {
 
 		// One snore cycle takes about 0.5 + 25 frames + 1.2 + 25 frames + 1 s; each step checks
 		// the time, so stopping early can leave the mouth and bubble part-way.
-		while ((Time.time - starttime) < delay) {
+		while ((Time.time - starttime) < duration) {
 			audioSource.clip = SnoreSound;
 			audioSource.Play();
 			yield return new WaitForSeconds(0.5f);
 			for (int i = 0; i < 25; i++) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					Eyebrows[0].transform.position -= new Vector3 (0, 0.001f, 0);
 					Eyebrows[1].transform.position -= new Vector3 (0, 0.001f, 0);
 					// 25 steps take the mouth from 0.7 to 0.45 wide and the bubble from 0.5 to
@@ -70,7 +70,7 @@ public class Crusty : MonoBehaviour {
 			}
 			yield return new WaitForSeconds(1.2f);
 			for (int i = 0; i < 25; i++) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					Eyebrows[0].transform.position += new Vector3 (0, 0.001f, 0);
 					Eyebrows[1].transform.position += new Vector3 (0, 0.001f, 0);
 					Mouth.transform.localScale += new Vector3 (0.01f, 0.008f, 0);
@@ -78,7 +78,7 @@ public class Crusty : MonoBehaviour {
 					yield return null;
 				}
 			}
-			if ((Time.time - starttime) < delay) {
+			if ((Time.time - starttime) < duration) {
 				yield return new WaitForSeconds(1);
 			}
 		}
@@ -109,23 +109,23 @@ public class Crusty : MonoBehaviour {
 		}
 	}
 
-	IEnumerator _Laugh(float delay)
+	IEnumerator _Laugh(float duration)
 	{
 		float starttime = Time.time;
 
 
 		// Frames play forward then backward at 0.03 s each, and the time check can cut a sweep
 		// short at any frame.
-		while ((Time.time - starttime) < delay) {
+		while ((Time.time - starttime) < duration) {
 			for (int i = 0; i < LaughingSprites.Length; i++) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					spriteRenderer.sprite = LaughingSprites [i];
 					yield return new WaitForSeconds (0.03f);
 				}
 			}
 
 			for (int i = LaughingSprites.Length; i > 0; i--) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					spriteRenderer.sprite = LaughingSprites [i - 1];
 					yield return new WaitForSeconds (0.03f);
 				}
@@ -194,16 +194,16 @@ public class Crusty : MonoBehaviour {
 		}
 	}
 
-	IEnumerator _Mumble(float delay, bool angry)
+	IEnumerator _Mumble(float duration, bool angry)
 	{
 		float starttime = Time.time;
 		
-		while ((Time.time - starttime) < delay) {
+		while ((Time.time - starttime) < duration) {
 						
 			// Starts at 1 because TalkSprites[0] is the closed idle face; the backward sweep goes
 			// back down to it.
 			for (int i = 1; i < TalkSprites.Length; i++) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					// AngryTalkSprites must be at least as long as TalkSprites, or angry mode runs
 					// past its end.
 					if(angry) spriteRenderer.sprite = AngryTalkSprites [i];else
@@ -213,7 +213,7 @@ public class Crusty : MonoBehaviour {
 			}
 
 			for (int i = TalkSprites.Length; i > 0; i--) {
-				if ((Time.time - starttime) < delay) {
+				if ((Time.time - starttime) < duration) {
 					if(angry) spriteRenderer.sprite = AngryTalkSprites [i - 1];else
 					spriteRenderer.sprite = TalkSprites[i - 1];
 					yield return new WaitForSeconds (0.08f);
