@@ -25,7 +25,7 @@ public class FloatingUI : MonoBehaviour
 
     IEnumerator Float()
     {
-        float delta = Time.time;
+        float lastTime = Time.time;
         rect.anchoredPosition = _defaultPos;
         while (true)
         {
@@ -33,18 +33,18 @@ public class FloatingUI : MonoBehaviour
             {
                 // Moves 30 units per second for 30 frames up, then 30 down; equal frame counts
                 // only match distances when frame times are steady.
-                rect.anchoredPosition += Vector2.up * (Time.time - delta) * 30;
-                delta = Time.time;
+                rect.anchoredPosition += Vector2.up * (Time.time - lastTime) * 30;
+                lastTime = Time.time;
                 yield return null;
             }
             for (int i = 0; i < 30; i++)
             {
-                rect.anchoredPosition -= Vector2.up * (Time.time - delta) * 30;
-                delta = Time.time;
+                rect.anchoredPosition -= Vector2.up * (Time.time - lastTime) * 30;
+                lastTime = Time.time;
                 yield return null;
             }
             // The frame between cycles moves nothing, so the next rise counts only its own frames.
-            delta = Time.time;
+            lastTime = Time.time;
             yield return null;
         }
     }
