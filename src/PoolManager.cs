@@ -88,7 +88,7 @@ public class PoolManager : MonoBehaviour {
         {
             for(int j = 0; j < JewelPrefabs.Length; ++j)
             {
-                GameObject jewelObject = Instantiate(JewelPrefabs[j]) as GameObject;
+                GameObject jewelObject = Instantiate(JewelPrefabs[j]);
                 Jewel jewel = jewelObject.GetComponent<Jewel>();
                 // The color string comes from the prefab's tag, and GetPooledJewel and
                 // GetRandomJewelByColor match on this string.
@@ -101,7 +101,7 @@ public class PoolManager : MonoBehaviour {
 
         for(int i = 0; i < 20; i++)
         {
-            GameObject timeBonusObj = Instantiate(TimeBonusPrefab) as GameObject;
+            GameObject timeBonusObj = Instantiate(TimeBonusPrefab);
             timeBonusObj.SetActive(false);
             timeBonuses.Add(timeBonusObj);
         }
@@ -110,7 +110,7 @@ public class PoolManager : MonoBehaviour {
         {
             for(int j = 0; j < ShatterEffectPrefabs.Length; ++j)
             {
-                GameObject shatterObject = Instantiate(ShatterEffectPrefabs[j]) as GameObject;
+                GameObject shatterObject = Instantiate(ShatterEffectPrefabs[j]);
                 shatterObject.SetActive(false);
                 shatterEffects.Add(shatterObject);
             }
@@ -119,21 +119,21 @@ public class PoolManager : MonoBehaviour {
 
         for(int i = 0; i < 40; ++i)
         {
-            GameObject silverObject = Instantiate(SilverEffect) as GameObject;
+            GameObject silverObject = Instantiate(SilverEffect);
             silverObject.SetActive(false);
             silverEffects.Add(silverObject);
         }
 
         for(int i = 0; i < 12; ++i)
         {
-            GameObject goldGlowObject = Instantiate(GoldGlowPrefab) as GameObject;
+            GameObject goldGlowObject = Instantiate(GoldGlowPrefab);
             goldGlowObject.SetActive(false);
             goldGlowEffects.Add(goldGlowObject);
         }
 
         for(int i = 0; i < 12; ++i)
         {
-            GameObject goldExplosionObject = Instantiate(GoldExplosionPrefab) as GameObject;
+            GameObject goldExplosionObject = Instantiate(GoldExplosionPrefab);
             goldExplosionObject.SetActive(false);
             goldExplosionEffects.Add(goldExplosionObject);
         }
@@ -144,7 +144,7 @@ public class PoolManager : MonoBehaviour {
             {
                 if(SilverExplosionsPrefabs[j] != null)
                 {
-                    GameObject silverExplosionObject = Instantiate(SilverExplosionsPrefabs[j]) as GameObject;
+                    GameObject silverExplosionObject = Instantiate(SilverExplosionsPrefabs[j]);
                     silverExplosionObject.SetActive(false);
                     // The first index is the prefab slot and the second is the copy number, so
                     // only the first 20 of the 300 columns per slot are filled here. A null prefab
@@ -156,14 +156,14 @@ public class PoolManager : MonoBehaviour {
 
         for(int i = 0; i < 4; ++i)
         {
-            GameObject touchObject = Instantiate(TouchEffectPrefab) as GameObject;
+            GameObject touchObject = Instantiate(TouchEffectPrefab);
             touchObject.SetActive(false);
             touchEffects.Add(touchObject);
         }
 
         for(int i = 0; i < 100; ++i)
         {
-            GameObject scoreObject = Instantiate(JewelScorePrefab) as GameObject;
+            GameObject scoreObject = Instantiate(JewelScorePrefab);
             JewelScore score = scoreObject.GetComponent<JewelScore>();
             // The score is hidden through MyGameObject because GetPooledScore checks that object's
             // activeSelf to find a free entry.
@@ -173,28 +173,28 @@ public class PoolManager : MonoBehaviour {
 
         for(int i = 0; i < 100; ++i)
         {
-            GameObject starObject = Instantiate(StarSpawnEffectPrefab) as GameObject;
+            GameObject starObject = Instantiate(StarSpawnEffectPrefab);
             starObject.SetActive(false);
             starSpawnEffects.Add(starObject);
         }
 
         for(int i = 0; i < 10; ++i)
         {
-            GameObject dustObject = Instantiate(DustPrefab) as GameObject;
+            GameObject dustObject = Instantiate(DustPrefab);
             dustObject.SetActive(false);
             dustEffects.Add(dustObject);
         }
 
         for(int i = 0; i < 4; ++i)
         {
-            GameObject thunderboltObject = Instantiate(ThunderboltPrefab) as GameObject;
+            GameObject thunderboltObject = Instantiate(ThunderboltPrefab);
             thunderboltObject.SetActive(false);
             thunderbolts.Add(thunderboltObject);
         }
 
         for(int i = 0; i < 4; ++i)
         {
-            GameObject potionObject = Instantiate(PotionEffectPrefab) as GameObject;
+            GameObject potionObject = Instantiate(PotionEffectPrefab);
             potionObject.SetActive(false);
             potionEffects.Add(potionObject);
         }
@@ -203,23 +203,23 @@ public class PoolManager : MonoBehaviour {
         {
             // One pass creates one copy of each of the five boosters, giving four of each. These
             // pools never grow, and their getters return null once all four are in use.
-            GameObject fireObject = Instantiate(FireBoosterPrefab) as GameObject;
+            GameObject fireObject = Instantiate(FireBoosterPrefab);
             fireObject.SetActive(false);
             fireBoosters.Add(fireObject);
 
-            GameObject vineObject = Instantiate(VineBoosterPrefab) as GameObject;
+            GameObject vineObject = Instantiate(VineBoosterPrefab);
             vineObject.SetActive(false);
             vineBoosters.Add(vineObject);
 
-            GameObject preStormObject = Instantiate(PreStormBoosterPrefab) as GameObject;
+            GameObject preStormObject = Instantiate(PreStormBoosterPrefab);
             preStormObject.SetActive(false);
             preStormBoosters.Add(preStormObject);
 
-            GameObject stormObject = Instantiate(StormBoosterPrefab) as GameObject;
+            GameObject stormObject = Instantiate(StormBoosterPrefab);
             stormObject.SetActive(false);
             stormBoosters.Add(stormObject);
 
-            GameObject whirlpoolObject = Instantiate(WhirlpoolBoosterPrefab) as GameObject;
+            GameObject whirlpoolObject = Instantiate(WhirlpoolBoosterPrefab);
             whirlpoolObject.SetActive(false);
             whirlpoolBoosters.Add(whirlpoolObject);
         }
@@ -609,18 +609,18 @@ public class PoolManager : MonoBehaviour {
 
         // An unknown color falls back to index 0. A color whose index is beyond the end of
         // JewelPrefabs throws an exception.
-        int enumInt = 0;
+        int colorIndex = 0;
         for(int i = 0; i < Colors.Length; i++)
         {
             if(_color == Colors[i])
             {
-                enumInt = i;
+                colorIndex = i;
             }
         }
 
         // Unlike the jewels made in CreatePool, this new jewel is left active and its color field
         // is not set from the tag, so its color depends on the prefab's own default.
-        GameObject jewelObject = Instantiate(JewelPrefabs[enumInt]) as GameObject;
+        GameObject jewelObject = Instantiate(JewelPrefabs[colorIndex]);
         Jewel jewel = jewelObject.GetComponent<Jewel>();
         jewels[jewelIndex] = jewel;
         jewelIndex++;
@@ -643,7 +643,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject timeBonusObject = Instantiate(TimeBonusPrefab) as GameObject;
+        GameObject timeBonusObject = Instantiate(TimeBonusPrefab);
         timeBonusObject.SetActive(false);
         timeBonuses.Add(timeBonusObject);
         return timeBonusObject;
@@ -674,7 +674,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject silverObject = Instantiate(SilverEffect) as GameObject;
+        GameObject silverObject = Instantiate(SilverEffect);
         silverEffects.Add(silverObject);
         return silverObject;
     }
@@ -692,7 +692,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject goldGlowObject = Instantiate(GoldGlowPrefab) as GameObject;
+        GameObject goldGlowObject = Instantiate(GoldGlowPrefab);
         goldGlowEffects.Add(goldGlowObject);
         return goldGlowObject;
     }
@@ -707,7 +707,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject goldExplosionObject = Instantiate(GoldExplosionPrefab) as GameObject;
+        GameObject goldExplosionObject = Instantiate(GoldExplosionPrefab);
         goldExplosionEffects.Add(goldExplosionObject);
         return goldExplosionObject;
     }
@@ -719,23 +719,23 @@ public class PoolManager : MonoBehaviour {
     /// </summary>
     public GameObject GetPooledSilverExplosion(string _color)
     {
-        int enumInt = 0;
+        int colorIndex = 0;
         for(int i = 0; i < Colors.Length; i++)
         {
             if(_color == Colors[i])
             {
-                enumInt = i;
+                colorIndex = i;
             }
         }
 
         int nextIndex = 0;
         for(int i = 0; i < silverExplosions.GetLength(1); i++)
         {
-            if(silverExplosions[enumInt, i])
+            if(silverExplosions[colorIndex, i])
             {
-                if(!silverExplosions[enumInt, i].activeInHierarchy)
+                if(!silverExplosions[colorIndex, i].activeInHierarchy)
                 {
-                    return silverExplosions[enumInt, i];
+                    return silverExplosions[colorIndex, i];
                 }
             }
             else
@@ -745,9 +745,9 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject silverExplosionObject = Instantiate(SilverExplosionsPrefabs[enumInt]) as GameObject;
+        GameObject silverExplosionObject = Instantiate(SilverExplosionsPrefabs[colorIndex]);
         silverExplosionObject.SetActive(false);
-        silverExplosions[enumInt,nextIndex] = silverExplosionObject;
+        silverExplosions[colorIndex,nextIndex] = silverExplosionObject;
         return silverExplosionObject;
     }
 
@@ -810,7 +810,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject fruitObject = Instantiate(FruitPrefab) as GameObject;
+        GameObject fruitObject = Instantiate(FruitPrefab);
         Jewel fruit = fruitObject.GetComponent<Jewel>();
         fruits.Add(fruit);
         return fruit;
@@ -854,7 +854,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject bombObject = Instantiate(BombPrefab) as GameObject;
+        GameObject bombObject = Instantiate(BombPrefab);
         bombObject.SetActive(false);
         Jewel bomb = bombObject.GetComponent<Jewel>();
         bombs.Add(bomb);
@@ -888,7 +888,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject thunderBoltObject = Instantiate(ThunderboltPrefab) as GameObject;
+        GameObject thunderBoltObject = Instantiate(ThunderboltPrefab);
         thunderBoltObject.SetActive(false);
         thunderbolts.Add(thunderBoltObject);
         return thunderBoltObject;
@@ -904,7 +904,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject potionObject = Instantiate(PotionEffectPrefab) as GameObject;
+        GameObject potionObject = Instantiate(PotionEffectPrefab);
         potionObject.SetActive(false);
         potionEffects.Add(potionObject);
         return potionObject;
@@ -920,7 +920,7 @@ public class PoolManager : MonoBehaviour {
             }
         }
 
-        GameObject acornObject = Instantiate(AcornPrefab) as GameObject;
+        GameObject acornObject = Instantiate(AcornPrefab);
         acornObject.SetActive(false);
         Jewel acorn = acornObject.GetComponent<Jewel>();
         acorns.Add(acorn);
@@ -1004,7 +1004,7 @@ public class PoolManager : MonoBehaviour {
 
         // A dirt made on demand is returned active and is added to the list that AllJewelsLanded
         // and RefreshDirts scan.
-        GameObject dirtObject = Instantiate(DirtPrefab) as GameObject;
+        GameObject dirtObject = Instantiate(DirtPrefab);
         Jewel dirt = dirtObject.GetComponent<Jewel>();
         dirts.Add(dirt);
         return dirt;
