@@ -128,7 +128,7 @@ public class Puzzle : MonoBehaviour, Block
 			}
 		}
 
-		GameObject child = GameObject.Instantiate (ChainPrefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject child = GameObject.Instantiate (ChainPrefab, transform.position, Quaternion.identity);
 		child.transform.parent = transform;
 		Child = child;
 		child.tag = tag;
@@ -147,7 +147,7 @@ public class Puzzle : MonoBehaviour, Block
 		}
 
 
-		GameObject child = GameObject.Instantiate (ChainLockPrefab, transform.position, Quaternion.identity) as GameObject;
+		GameObject child = GameObject.Instantiate (ChainLockPrefab, transform.position, Quaternion.identity);
 		child.transform.parent = transform;
 		Child = child;
 		child.tag = tag;
@@ -271,7 +271,7 @@ public class Puzzle : MonoBehaviour, Block
 				// The switch only spawns from piece 4 or a single-piece puzzle; other pieces
 				// become a crate.
 				if ((index == 4 && SwitchPrefab != null) || Scrambled.Length == 1) {
-					GameObject Switch = GameObject.Instantiate (SwitchPrefab, new Vector3 (column, row, 0), Quaternion.identity) as GameObject;
+					GameObject Switch = GameObject.Instantiate (SwitchPrefab, new Vector3 (column, row, 0), Quaternion.identity);
 					TorchSwitch SwitchScript = Switch.GetComponent<TorchSwitch> ();
 					SwitchScript.SetLocation (column, row);
 
