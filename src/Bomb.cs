@@ -132,11 +132,10 @@ public class Bomb : MonoBehaviour {
     IEnumerator Explode()
     {
         // The countdown starts 6 above the delay. BombPhase 2 with a roll of 3 starts at 11.
-        int delay = explosionDelay + 6;
-        int i = delay;
-        while (i > 0)
+        int movesLeft = explosionDelay + 6;
+        while (movesLeft > 0)
         {
-            SetDigit(i);
+            SetDigit(movesLeft);
 
             while (GameManager.current.GameMode != GameManager.GameModes.Play)
             {
@@ -156,7 +155,7 @@ public class Bomb : MonoBehaviour {
             float timeStart = Time.time;
             while(Time.time - timeStart < 5 && !jewelRef.IsDestroyed)
             {
-                if(i < 3 && GameManager.current.GameMode == GameManager.GameModes.Play && !jewelRef.IsDestroyed)
+                if(movesLeft < 3 && GameManager.current.GameMode == GameManager.GameModes.Play && !jewelRef.IsDestroyed)
                 {
                     SoundManager.current.PlayBombWarningSound(true);
                 }
@@ -169,7 +168,7 @@ public class Bomb : MonoBehaviour {
                 yield return new WaitForSeconds(0.1f);
             }
 
-            --i;
+            --movesLeft;
         }
 
         // At zero, explode only if the jewel survives and play is running. Otherwise the coroutine
@@ -178,9 +177,9 @@ public class Bomb : MonoBehaviour {
         {
             //disable counter
             SoundManager.current.PlayBombWarningSound(false);
-            for (int i2 = 0; i2 < FuesParts.Length; ++i2)
+            for (int i = 0; i < FuesParts.Length; ++i)
             {
-                FuesParts[i2].SetActive(false);
+                FuesParts[i].SetActive(false);
             }
             Counter.SetActive(false);
             Sparkle.SetActive(false);
@@ -192,7 +191,7 @@ public class Bomb : MonoBehaviour {
             GameManager.current.GameMode = GameManager.GameModes.MissionFailed;
 
             GameObject ExplosionEffect;
-            ExplosionEffect = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+            ExplosionEffect = Instantiate(ExplosionEffectPrefab, transform.position, Quaternion.identity);
             // Draws the explosion and all its child particles on the GameHeader sorting layer.
             ExplosionEffect.GetComponent<ParticleSystem>().GetComponent<Renderer>().sortingLayerName = "GameHeader";
             foreach(Transform particle in ExplosionEffect.transform)
