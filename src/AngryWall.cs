@@ -96,11 +96,11 @@ public class AngryWall : Crate {
 
             if (AddDust)
             {
-                GameObject ding = PoolManager.current.GetPooledDustEffect();
-                if (ding)
+                GameObject dust = PoolManager.current.GetPooledDustEffect();
+                if (dust)
                 {
-                    ding.transform.position = thisTransform.position;
-                    ding.SetActive(true);
+                    dust.transform.position = thisTransform.position;
+                    dust.SetActive(true);
                 }
             }
 
@@ -113,11 +113,11 @@ public class AngryWall : Crate {
         {
             if (AddDust)
             {
-                GameObject ding = PoolManager.current.GetPooledDustEffect();
-                if (ding)
+                GameObject dust = PoolManager.current.GetPooledDustEffect();
+                if (dust)
                 {
-                    ding.transform.position = thisTransform.position;
-                    ding.SetActive(true);
+                    dust.transform.position = thisTransform.position;
+                    dust.SetActive(true);
                 }
             }
 
