@@ -126,9 +126,9 @@ public class DailySpin : MonoBehaviour {
 		SoundManager.current.PlayItemRevealSound (2);
 		yield return new WaitForSeconds(0.7f);
 
-		float degree = Wheel.transform.rotation.eulerAngles.z / 36f;
+		float sector = Wheel.transform.rotation.eulerAngles.z / 36f;
 		// First guess from the angle, e.g. z = 170 gives 170/36 = 4.7, rounded to 5, so index 4.
-		int prizeIndex = Mathf.RoundToInt (degree)-1;
+		int prizeIndex = Mathf.RoundToInt (sector)-1;
 
 		// Whichever prize has its world rotation within 10 degrees of upright wins; if several
 		// match, the last one in the array wins.
@@ -385,7 +385,7 @@ public class DailySpin : MonoBehaviour {
 		{
 			if(Input.touches[0].phase == TouchPhase.Began)
 			{
-				v = Camera.main.ScreenToWorldPoint((Vector3)Input.touches[0].position);
+				v = Camera.main.ScreenToWorldPoint(Input.touches[0].position);
 				buttonpressed = true;
 			}
 		}
