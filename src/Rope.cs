@@ -23,8 +23,8 @@ public class Rope : MonoBehaviour {
     /// </summary>
     public void Init(bool _isHorizontal, int _column, int _row, List<DropLocation> allRopes) {
         IsHorizontal = _isHorizontal;
-        bool _L = false;
-        bool _R = false;
+        bool _hasLeftNeighbour = false;
+        bool _hasRightNeighbour = false;
         Column = _column;
         Row = _row;
 
@@ -33,12 +33,12 @@ public class Rope : MonoBehaviour {
             for (int i = 0; i < allRopes.Count; i++) {
                 if (allRopes[i].column == _column - 1 ) {
                     if (allRopes[i].row == _row) {
-                        _L = true;
+                        _hasLeftNeighbour = true;
                     }
                 }
                 if (allRopes[i].column == _column + 1 ) {
                     if (allRopes[i].row == _row) {
-                        _R = true;
+                        _hasRightNeighbour = true;
                     }
                 }
             }
@@ -46,25 +46,25 @@ public class Rope : MonoBehaviour {
             for (int i = 0; i < allRopes.Count; i++) {
                 if (allRopes[i].column == _column) {
                     if (allRopes[i].row == _row + 1) {
-                        _L = true;
+                        _hasLeftNeighbour = true;
                     }
                 }
                 if (allRopes[i].column == _column) {
                     if (allRopes[i].row == _row - 1) {
-                        _R = true;
+                        _hasRightNeighbour = true;
                     }
                 }
             }
         }
 
-        if (_L) {
+        if (_hasLeftNeighbour) {
             LeftEnd.SetActive(false);
             LeftKnot.SetActive(true);
         } else {
             LeftEnd.SetActive(true);
             LeftKnot.SetActive(false);
         }
-        if (_R) {
+        if (_hasRightNeighbour) {
             RightEnd.SetActive(false);
             RightKnot.SetActive(true);
         } else {
