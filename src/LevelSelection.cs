@@ -93,7 +93,7 @@ public class LevelSelection : MonoBehaviour
 		CurrentPage = Mathf.CeilToInt((_lastLevel % LevelFactory.LevelsPerChapter) / LevelsPerPage) + 1;
 		// Uses a fixed 80 levels per chapter; once progress is beyond this chapter, the last page
 		// opens.
-		if (_lastLevel >= (LevelFactory.CurrentChapter + 1) * 80)
+		if (_lastLevel >= (LevelFactory.CurrentChapter + 1) * LevelFactory.LevelsPerChapter)
 		{
 			CurrentPage = MaxPages;
 		}
@@ -184,15 +184,15 @@ public class LevelSelection : MonoBehaviour
         float gravity = 100;
 		float velocity = 60;
 		float bounce = 2;
-		float delta = Time.time;
+		float lastTime = Time.time;
 		Vector2 _pos;
 
 		if (direction == 1)
 		{
 			while (LevelsRect.anchoredPosition.x > -2000)
 			{
-				velocity += gravity * (Time.time - delta);
-				delta = Time.time;
+				velocity += gravity * (Time.time - lastTime);
+				lastTime = Time.time;
 				_pos = LevelsRect.anchoredPosition;
 				_pos.x = Mathf.Clamp(_pos.x - velocity, -2000, 0);
 				LevelsRect.anchoredPosition = _pos;
@@ -204,8 +204,8 @@ public class LevelSelection : MonoBehaviour
 			LevelsRect.anchoredPosition = _pos;
 			while (LevelsRect.anchoredPosition.x > 0 || bounce > 0)
 			{
-				velocity += gravity * (Time.time - delta);
-				delta = Time.time;
+				velocity += gravity * (Time.time - lastTime);
+				lastTime = Time.time;
 				_pos = LevelsRect.anchoredPosition;
 				_pos.x = Mathf.Clamp(_pos.x - velocity, 0, 2000);
 				LevelsRect.anchoredPosition = _pos;
@@ -221,8 +221,8 @@ public class LevelSelection : MonoBehaviour
 		{
 			while (LevelsRect.anchoredPosition.x < 2000)
 			{
-				velocity += gravity * (Time.time - delta);
-				delta = Time.time;
+				velocity += gravity * (Time.time - lastTime);
+				lastTime = Time.time;
 				_pos = LevelsRect.anchoredPosition;
 				_pos.x = Mathf.Clamp(_pos.x + velocity, 0, 2000);
 				LevelsRect.anchoredPosition = _pos;
@@ -234,8 +234,8 @@ public class LevelSelection : MonoBehaviour
 			LevelsRect.anchoredPosition = _pos;
 			while (LevelsRect.anchoredPosition.x < 0 || bounce > 0)
 			{
-				velocity += gravity * (Time.time - delta);
-				delta = Time.time;
+				velocity += gravity * (Time.time - lastTime);
+				lastTime = Time.time;
 				_pos = LevelsRect.anchoredPosition;
 				_pos.x = Mathf.Clamp(_pos.x + velocity, -2000, 0);
 				LevelsRect.anchoredPosition = _pos;
