@@ -199,7 +199,7 @@ public class BonusLevels : MonoBehaviour
         float gravity = 100;
         float velocity = 60;
         float bounce = 2;
-        float delta = Time.time;
+        float lastTime = Time.time;
         Vector2 _pos;
 
         if (direction == 1)
@@ -208,8 +208,8 @@ public class BonusLevels : MonoBehaviour
             {
                 // Acceleration uses real elapsed time, so the slide speed does not depend on frame
                 // rate beyond the 60 starting step.
-                velocity += gravity * (Time.time - delta);
-                delta = Time.time;
+                velocity += gravity * (Time.time - lastTime);
+                lastTime = Time.time;
                 _pos = LevelsRect.anchoredPosition;
                 _pos.x = Mathf.Clamp(_pos.x - velocity, -2000, 0);
                 LevelsRect.anchoredPosition = _pos;
@@ -223,8 +223,8 @@ public class BonusLevels : MonoBehaviour
             LevelsRect.anchoredPosition = _pos;
             while (LevelsRect.anchoredPosition.x > 0 || bounce > 0)
             {
-                velocity += gravity * (Time.time - delta);
-                delta = Time.time;
+                velocity += gravity * (Time.time - lastTime);
+                lastTime = Time.time;
                 _pos = LevelsRect.anchoredPosition;
                 _pos.x = Mathf.Clamp(_pos.x - velocity, 0, 2000);
                 LevelsRect.anchoredPosition = _pos;
@@ -242,8 +242,8 @@ public class BonusLevels : MonoBehaviour
         {
             while (LevelsRect.anchoredPosition.x < 2000)
             {
-                velocity += gravity * (Time.time - delta);
-                delta = Time.time;
+                velocity += gravity * (Time.time - lastTime);
+                lastTime = Time.time;
                 _pos = LevelsRect.anchoredPosition;
                 _pos.x = Mathf.Clamp(_pos.x + velocity, 0, 2000);
                 LevelsRect.anchoredPosition = _pos;
@@ -255,8 +255,8 @@ public class BonusLevels : MonoBehaviour
             LevelsRect.anchoredPosition = _pos;
             while (LevelsRect.anchoredPosition.x < 0 || bounce > 0)
             {
-                velocity += gravity * (Time.time - delta);
-                delta = Time.time;
+                velocity += gravity * (Time.time - lastTime);
+                lastTime = Time.time;
                 _pos = LevelsRect.anchoredPosition;
                 _pos.x = Mathf.Clamp(_pos.x + velocity, -2000, 0);
                 LevelsRect.anchoredPosition = _pos;

@@ -100,12 +100,12 @@ public class HintManager : MonoBehaviour {
 	public IEnumerator SlideUp(float _yPosition){
 		float gravity = 50f;
 		float velocity = 30f;
-		float delta = Time.realtimeSinceStartup;
+		float lastTime = Time.realtimeSinceStartup;
 		while (rect.anchoredPosition.y < _yPosition) {
 			// Velocity is in units per frame and grows by 50 per real second. For example, after
 			// 0.5 s it is 30 + 25 = 55 units per frame.
-			velocity += gravity * (Time.realtimeSinceStartup - delta);
-			delta = Time.realtimeSinceStartup;
+			velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+			lastTime = Time.realtimeSinceStartup;
 			Vector2 _pos = rect.anchoredPosition;
 			_pos.y = Mathf.Clamp (_pos.y + velocity, -2000, _yPosition);
 			rect.anchoredPosition = _pos;
@@ -121,10 +121,10 @@ public class HintManager : MonoBehaviour {
 	public IEnumerator SlideDown(float _yPosition){
 		float gravity = 50f;
 		float velocity = 30f;
-		float delta = Time.realtimeSinceStartup;
+		float lastTime = Time.realtimeSinceStartup;
 		while (rect.anchoredPosition.y > _yPosition) {
-			velocity += gravity * (Time.realtimeSinceStartup - delta);
-			delta = Time.realtimeSinceStartup;
+			velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+			lastTime = Time.realtimeSinceStartup;
 			Vector2 _pos = rect.anchoredPosition;
 			_pos.y = Mathf.Clamp (_pos.y - velocity, _yPosition, 2000);
 			rect.anchoredPosition = _pos;

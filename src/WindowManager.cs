@@ -33,7 +33,7 @@ public class WindowManager : MonoBehaviour
         float levelVelocity = 50f;
         float headerBounce = 1f;
         float levelBounce = 2f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
 
         if (_header == null)
             headerBounce = 0;
@@ -41,9 +41,9 @@ public class WindowManager : MonoBehaviour
         SoundManager.current.PlayBoardMoveSound();
         while (_body.anchoredPosition.y < 0 || headerBounce > 0 || levelBounce > 0)
         {
-            headervelocity += gravity * (Time.realtimeSinceStartup - delta);
-            levelVelocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            headervelocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            levelVelocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = _body.anchoredPosition;
             _pos.y = Mathf.Clamp(_pos.y + levelVelocity, -2000, 0);
@@ -84,14 +84,14 @@ public class WindowManager : MonoBehaviour
 
         float gravity = 50f;
         float velocity = 50f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
 
         SoundManager.current.PlayBoardMoveSound();
 
         while (_body.anchoredPosition.y > -2000)
         {
-            velocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = _body.anchoredPosition;
             _pos.y = Mathf.Clamp(_pos.y - velocity, -2000, 1000);
@@ -118,12 +118,12 @@ public class WindowManager : MonoBehaviour
 
         float gravity = 30f;
         float velocity = 10f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
         
         while (_header.anchoredPosition.y < 1000f)
         {
-            velocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = _header.anchoredPosition;
             _pos.y = Mathf.Clamp(_pos.y + velocity, 0, 2000f);
@@ -143,12 +143,12 @@ public class WindowManager : MonoBehaviour
         float gravity = 50f;
         float velocity = 30f;
         float bounce = 2.0f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
 
         while (_header.anchoredPosition.y > 0 || bounce > 0)
         {
-            velocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = _header.anchoredPosition;
             _pos.y = Mathf.Clamp(_pos.y - velocity, 0, 2000);
@@ -263,12 +263,12 @@ public class WindowManager : MonoBehaviour
         float gravity = 30f;
         float velocity = 30f;
         float bounce = 2.0f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
 
         while (rect.anchoredPosition.y < yPosition  || bounce > 0)
         {
-            velocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = rect.anchoredPosition;
             _pos.y = Mathf.Clamp(_pos.y + velocity, -2000, yPosition);
@@ -297,14 +297,14 @@ public class WindowManager : MonoBehaviour
         float gravity = 50f;
         float velocity = 10f;
         float bounce = 2.0f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
         
         if (rect != null)
         {
             while (rect.anchoredPosition.y > yPosition || bounce > 0)
             {
-                velocity += gravity * (Time.realtimeSinceStartup - delta);
-                delta = Time.realtimeSinceStartup;
+                velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+                lastTime = Time.realtimeSinceStartup;
 
                 Vector2 _pos = rect.anchoredPosition;
                 _pos.y = Mathf.Clamp(_pos.y - velocity, yPosition, 2000);
@@ -337,12 +337,12 @@ public class WindowManager : MonoBehaviour
         float gravity = 50f;
         float velocity = 10f;
         float bounce = 2.0f;
-        float delta = Time.realtimeSinceStartup;
+        float lastTime = Time.realtimeSinceStartup;
 
         while (rect.anchoredPosition.x > xPosition || bounce > 0)
         {
-            velocity += gravity * (Time.realtimeSinceStartup - delta);
-            delta = Time.realtimeSinceStartup;
+            velocity += gravity * (Time.realtimeSinceStartup - lastTime);
+            lastTime = Time.realtimeSinceStartup;
 
             Vector2 _pos = rect.anchoredPosition;
             _pos.x = Mathf.Clamp(_pos.x - velocity, xPosition, 2000);
