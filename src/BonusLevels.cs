@@ -92,7 +92,7 @@ public class BonusLevels : MonoBehaviour
         CurrentPage = Mathf.CeilToInt(_lastLevel / LevelsPerPage) + 1;
         // LastPage is static and outlives scene loads, so returning from a level reopens the page
         // it was chosen from, unless an unlock effect is pending.
-        if (LevelFactory.UnlockELevelffect == -1 && LastPage >= 0)
+        if (LevelFactory.UnlockLevelEffect == -1 && LastPage >= 0)
         {
             CurrentPage = LastPage;
         }

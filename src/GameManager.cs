@@ -3034,10 +3034,10 @@ public class GameManager : MonoBehaviour {
 
 		yield return StartCoroutine (WindowManager.current.CloseGates (LeftGate, RightGate));
 
-		// The rating prompt appears after a clear when UnlockELevelffect is 10 or a multiple of
+		// The rating prompt appears after a clear when UnlockLevelEffect is 10 or a multiple of
 		// 20.
 		if (GameMode == GameModes.LevelCleared && !RateUs.IsRated ()) {
-			if (LevelFactory.UnlockELevelffect == 10 || (LevelFactory.UnlockELevelffect > 1 && LevelFactory.UnlockELevelffect % 20 == 0)) {
+			if (LevelFactory.UnlockLevelEffect == 10 || (LevelFactory.UnlockLevelEffect > 1 && LevelFactory.UnlockLevelEffect % 20 == 0)) {
 				yield return StartCoroutine (WindowManager.current.SlideIn (null, RateWindowRect));
 				while (RateWindowRect.gameObject.activeInHierarchy) {
 					yield return null;

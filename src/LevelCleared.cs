@@ -72,9 +72,9 @@ public class LevelCleared : MonoBehaviour {
 
 		//find whether this level is a newly unlocked one or not
 		if (GameManager.current.getLevel().LevelNumber == ScoreManager.instance().GetLastUnlockedLevel()) {
-			LevelFactory.UnlockELevelffect = _level;
+			LevelFactory.UnlockLevelEffect = _level;
 		} else {
-			LevelFactory.UnlockELevelffect = -1;
+			LevelFactory.UnlockLevelEffect = -1;
 		}
 
 

@@ -17,7 +17,7 @@ public partial class LevelFactory
     /// <summary>
     /// The level just unlocked by a clear, whose effect the level map shows; -1 for none.
     /// </summary>
-    public static int UnlockELevelffect = -1;
+    public static int UnlockLevelEffect = -1;
 
     /// <summary>
     /// A new Level with a new map on every call, since Spawn writes into the map; null for a level

@@ -97,7 +97,7 @@ public class LevelSelection : MonoBehaviour
 		{
 			CurrentPage = MaxPages;
 		}
-		if (LevelFactory.UnlockELevelffect == -1 && LastPage >= 0)
+		if (LevelFactory.UnlockLevelEffect == -1 && LastPage >= 0)
 		{
 			CurrentPage = LastPage;
 		}
