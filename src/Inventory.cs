@@ -30,17 +30,17 @@ public class Inventory : MonoBehaviour {
 		GameManager.current.GameMode = GameManager.GameModes.Inventory;
 		Time.timeScale = 0f;
 
-		bool potionUnlock = GameBoardHeader.current.IsBoosterUnlocked (0);
-		LockIcons [0].SetActive (!potionUnlock);
-		LockIcons [1].SetActive (!potionUnlock);
-		UnlockIcons [0].SetActive (potionUnlock);
-		UnlockIcons [1].SetActive (potionUnlock);
+		bool curseUnlock = GameBoardHeader.current.IsBoosterUnlocked (0);
+		LockIcons [0].SetActive (!curseUnlock);
+		LockIcons [1].SetActive (!curseUnlock);
+		UnlockIcons [0].SetActive (curseUnlock);
+		UnlockIcons [1].SetActive (curseUnlock);
 
-		bool curseUnlock = GameBoardHeader.current.IsBoosterUnlocked (1);
-		LockIcons [2].SetActive (!curseUnlock);
-		LockIcons [3].SetActive (!curseUnlock);
-		UnlockIcons [2].SetActive (curseUnlock);
-		UnlockIcons [3].SetActive (curseUnlock);
+		bool potionUnlock = GameBoardHeader.current.IsBoosterUnlocked (1);
+		LockIcons [2].SetActive (!potionUnlock);
+		LockIcons [3].SetActive (!potionUnlock);
+		UnlockIcons [2].SetActive (potionUnlock);
+		UnlockIcons [3].SetActive (potionUnlock);
 
 		bool spellUnlock = GameBoardHeader.current.IsBoosterUnlocked (2);
 		LockIcons [4].SetActive (!spellUnlock);
