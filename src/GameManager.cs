@@ -311,9 +311,9 @@ public class GameManager : MonoBehaviour {
 		GameBackground.transform.localScale = new Vector3(GameCamera.orthographicSize / 9.4f, GameCamera.orthographicSize / 9.4f, 1);
 
 
-		float cameraMinX = GameCamera.ViewportToWorldPoint(new Vector3(0f, 0.56f, 0)).y;
+		float cameraMinY = GameCamera.ViewportToWorldPoint(new Vector3(0f, 0.56f, 0)).y;
 
-		cameraMinX -= max / 9f;
+		cameraMinY -= max / 9f;
 
 		// x centres on the cells 0..Columns-1: 9 columns give 4. y rises 0.55 per row beyond 4: 9
 		// rows give 1.8 + 2.75 = 4.55.
