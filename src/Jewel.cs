@@ -996,15 +996,15 @@ public class Jewel : MonoBehaviour {
 		var startPos = MyTransform.position;
 		var endPos = target.MyTransform.position;
 		var currentCoordinations = new Vector2(column, row);
-		var swipeSpeed = 10.0f;
+		var swipeSteps = 10.0f;
 		// Swapping with an orb skips match checking. The pieces move halfway, and then the orb
 		// fires at the other piece's colour.
 		if (PowerUp == 3 || target.PowerUp == 3) {
 			if (!IsFruit && !target.IsFruit && !IsAcorn && !target.IsAcorn) {
 				GameManager.current.OnValidSwipe();
-				for (int i = 0; i < swipeSpeed / 2; i++) {
-					var selfStep = Vector3.Lerp(startPos, endPos, i / swipeSpeed);
-					var targetStep = Vector3.Lerp(endPos, startPos, i / swipeSpeed);
+				for (int i = 0; i < swipeSteps / 2; i++) {
+					var selfStep = Vector3.Lerp(startPos, endPos, i / swipeSteps);
+					var targetStep = Vector3.Lerp(endPos, startPos, i / swipeSteps);
 					selfStep.z = 0;
 					targetStep.z = 1;
 					MyTransform.position = selfStep;
@@ -1026,17 +1026,17 @@ public class Jewel : MonoBehaviour {
 			}
 		}
 		
-		for (int i = 0; i < swipeSpeed; i++) {
-			var selfStep = Vector3.Lerp(startPos, endPos, i / swipeSpeed);
-			var targetStep = Vector3.Lerp(endPos, startPos, i / swipeSpeed);
+		for (int i = 0; i < swipeSteps; i++) {
+			var selfStep = Vector3.Lerp(startPos, endPos, i / swipeSteps);
+			var targetStep = Vector3.Lerp(endPos, startPos, i / swipeSteps);
 			selfStep.z = 0;
 			targetStep.z = 1;
-			var scaleStep = Mathf.Sin(Mathf.PI * i / (swipeSpeed)) / 3;
+			var scaleStep = Mathf.Sin(Mathf.PI * i / (swipeSteps)) / 3;
 			// In the second half of the move, and on the return after a failed swap, the piece
 			// pulses along a sine. In the first half it grows toward its swipe size.
-			if (noMatch || i > swipeSpeed / 2) {
+			if (noMatch || i > swipeSteps / 2) {
 				MyTransform.localScale = new Vector3(defaultSize.x + scaleStep, defaultSize.y + scaleStep, defaultSize.z);
-			} else if (i < swipeSpeed / 2) {
+			} else if (i < swipeSteps / 2) {
 				MyTransform.localScale = Vector3.Lerp(MyTransform.localScale, new Vector3(defaultSize.x + swipeScaleSize, defaultSize.y + swipeScaleSize, 1), i / 15.0f);
 			}
 			
